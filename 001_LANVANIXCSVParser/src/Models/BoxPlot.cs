@@ -40,7 +40,7 @@ public class BoxPlotData
 
     /// <summary>
     /// Sorts the caller's list in place, so the caller sees it reordered. An empty list makes Min
-    /// and Max throw. Outliers is never assigned here and stays null.
+    /// and Max throw. Outliers holds the values below Q1 - 1.5 IQR or above Q3 + 1.5 IQR.
     /// </summary>
     public BoxPlotData(string category, List<double> values)
     {
@@ -54,6 +54,7 @@ public class BoxPlotData
         Median = GetPercentile(values, 50);
         Q3 = GetPercentile(values, 75);
         Mean = values.Average();
+        Outliers = values.Where(v => v < Q1 - 1.5 * (Q3 - Q1) || v > Q3 + 1.5 * (Q3 - Q1)).ToList();
     }
 
     /// <summary>

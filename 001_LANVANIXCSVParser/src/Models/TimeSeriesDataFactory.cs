@@ -91,9 +91,8 @@ public static class TimeSeriesDataFactory
             // "DateTime" into the new frame.
             var dateTimeColumn = doubleDataFrame.Columns["DateTime"];
 
-            // Row 0 is skipped, so each series starts at the second row and has one point fewer
-            // than the frame.
-            for (var idx = 1; idx < doubleDataFrame.Rows.Count; idx++)
+            // Every row is taken, so each series starts at StartDate and has one point per row.
+            for (var idx = 0; idx < doubleDataFrame.Rows.Count; idx++)
             {
                 // The value casts throw if a numeric column is shorter than the DateTime column.
                 dataValues.Add(new DoubleValue((DateTime)dateTimeColumn![idx]!, (double)column[idx]!));
@@ -442,7 +441,7 @@ public static class TimeSeriesDataFactory
 
                 ObservableCollection<DoubleValue> valueCollection = [];
 
-                // This loop starts at row 0, unlike Load, which starts at row 1.
+                // This loop starts at row 0, as Load does.
                 for (var row = 0; row < dataFrame.Rows.Count; row++)
                 {
                     DoubleValue roomValue = new()
