@@ -83,7 +83,6 @@ namespace LANVANIXViewer.Helpers
                 BoxWidth = 0.5, /* 너비 비율(0~1) : 해당 박스 플롯의 너비가 그룹 너비에서 차지하는 비율을 지정합니다. 이때 그룹 너비는 한 Argument의 너비와 같습니다. 기본값은 0.7 */
                 CapWidthPercentage = 50, /* Min-Max 위, 아래 선의 길이 퍼센트. 기본값은 25 */
                 AxisY = axisy,
-                ValueDataMember = nameof(BoxPlotData.Value),
                 Visible = showSeries,
                 CrosshairLabelPattern = tooltipPattern,
                 Brush = solidColorBrush

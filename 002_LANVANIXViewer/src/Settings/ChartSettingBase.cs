@@ -3,15 +3,6 @@ using System.ComponentModel.DataAnnotations;
 
 namespace LANVANIXViewer.Settings
 {
-    /// <summary>
-    /// new FontSize() below is the enum default, Small, the first member.
-    /// </summary>
-    public enum FontSize
-    {
-        Small,
-        Medium,
-        Large
-    };
     public abstract partial class ChartSettingBase : ObservableValidator
     {
         #region 文字サイズ

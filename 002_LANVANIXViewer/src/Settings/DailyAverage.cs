@@ -31,7 +31,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
     get => _ambientMax;
     // Validation runs only for this property, and the value is stored even when invalid; this
     // setter does not re-validate AmbientMin.
-    set => SetProperty(ref _ambientMax, value, checkForErrors: true);
+    set => SetProperty(ref _ambientMax, value, true);
   }
 
   [Range(-100, 100, ErrorMessage = "Values must be entered in the range -100 to 100.")]
@@ -39,7 +39,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public double AmbientMin
   {
     get => _ambientMin;
-    set => SetProperty(ref _ambientMin, value, checkForErrors: true);
+    set => SetProperty(ref _ambientMin, value, true);
   }
 
   private double _rhmax = 100d;
@@ -50,7 +50,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public double RelHumidityMax
   {
     get => _rhmax;
-    set => SetProperty(ref _rhmax, value, checkForErrors: true);
+    set => SetProperty(ref _rhmax, value, true);
   }
 
   [Range(0, 100, ErrorMessage = "Values must be entered in the range 0 to 100.")]
@@ -58,7 +58,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public double RelHumidityMin
   {
     get => _rhmin;
-    set => SetProperty(ref _rhmin, value, checkForErrors: true);
+    set => SetProperty(ref _rhmin, value, true);
   }
 
   private double _solarRadiationMax = 20000;
@@ -69,7 +69,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public double SolarRadiationMax
   {
     get => _solarRadiationMax;
-    set => SetProperty(ref _solarRadiationMax, value, checkForErrors: true);
+    set => SetProperty(ref _solarRadiationMax, value, true);
   }
 
   [Range(0, 20000, ErrorMessage = "Values must be entered in the range 0 to 20000.")]
@@ -77,7 +77,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public double SolarRadiationMin
   {
     get => _solarRadiationMin;
-    set => SetProperty(ref _solarRadiationMin, value, checkForErrors: true);
+    set => SetProperty(ref _solarRadiationMin, value, true);
   }
 
   /// <summary>
@@ -91,7 +91,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public double AbsHumidityMax
   {
     get => _AbsHumidityMax;
-    set => SetProperty(ref _AbsHumidityMax, value, checkForErrors: true);
+    set => SetProperty(ref _AbsHumidityMax, value, true);
   }
 
   [Range(0, 100, ErrorMessage = "Values must be entered in the range 0 to 100.")]
@@ -99,7 +99,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public double AbsHumidityMin
   {
     get => _AbsHumidityMin;
-    set => SetProperty(ref _AbsHumidityMin, value, checkForErrors: true);
+    set => SetProperty(ref _AbsHumidityMin, value, true);
   }
 
   /// <summary>
@@ -120,7 +120,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public DateTime WholeRangeStart
   {
     get => _wholeRangeStart;
-    set => SetProperty(ref _wholeRangeStart, value, checkForErrors: true);
+    set => SetProperty(ref _wholeRangeStart, value, true);
   }
 
 
@@ -130,7 +130,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public DateTime WholeRangeEnd
   {
     get => _wholeRangeEnd;
-    set => SetProperty(ref _wholeRangeEnd, value, checkForErrors: true);
+    set => SetProperty(ref _wholeRangeEnd, value, true);
   }
 
   /// <summary>
@@ -142,7 +142,7 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public DateTime VisualRangeStart
   {
     get => _visualRangeStart;
-    set => SetProperty(ref _visualRangeStart, value, checkForErrors: true);
+    set => SetProperty(ref _visualRangeStart, value, true);
   }
 
   private DateTime _visualRangeEnd = DateTime.Today;
@@ -151,6 +151,6 @@ public partial class DailyAverage : ChartSettingBase, INavigation, ITooltip, ILe
   public DateTime VisualRangeEnd
   {
     get => _visualRangeEnd;
-    set => SetProperty(ref _visualRangeEnd, value, checkForErrors: true);
+    set => SetProperty(ref _visualRangeEnd, value, true);
   }
 }

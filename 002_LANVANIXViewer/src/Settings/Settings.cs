@@ -88,6 +88,9 @@ namespace LANVANIXViewer.Settings
         [ObservableProperty]
         private Result _result = new();
 
+        [ObservableProperty]
+        private UserSettings _userSettings = new();
+
         /// <summary>
         /// Set only inside LoadSettings. Instances come only from LoadSettings, so FilePath is set
         /// before any Save call.

@@ -18,5 +18,7 @@ namespace LANVANIXViewer.Settings
         private Climograph _climograph = new();
         [ObservableProperty]
         private WindRose _windRose = new();
+        [ObservableProperty]
+        private string _lastDataFilePath = "";
     }
 }

@@ -304,7 +304,7 @@ namespace LANVANIXViewer.ViewModels
             Application.Current.Dispatcher.Invoke(() =>
             {
                 // Set proper DateTimeScaleOptions based on the time step.
-                ManualDateTimeScaleOptions mdt = Utility.CreateManualDateTimeScaleOptions(currentCase.TimeStep);
+                ManualDateTimeScaleOptions mdt = Helpers.Utility.CreateManualDateTimeScaleOptions(currentCase.TimeStep);
                 // The X-axis scale must be set from this file's time step before the series are
                 // added, so points are binned at the data's own interval.
                 AxisX!.DateTimeScaleOptions = mdt;

@@ -12,6 +12,7 @@ using DevExpress.Xpf.Grid;
 using LANVANIX.CSVParser;
 using LANVANIX.CSVParser.Models;
 using LANVANIXViewer.Helpers;
+using Utility = LANVANIXViewer.Helpers.Utility;
 
 namespace LANVANIXViewer.ViewModels;
 
@@ -221,7 +222,7 @@ public partial class PMVSETPageViewModel : BasePageViewModel {
                     visible = true;
                 }
 
-                var roomNodes = RoomTreeNode.Create2($"Room {room.No}");
+                var roomNodes = RoomTreeNode.Create2($"Room {room.No}", null);
 
                 if (room.PMV != null && room.PMV.Count > 0) {
                     // One palette index is shared across all series and wraps with modulo, e.g.

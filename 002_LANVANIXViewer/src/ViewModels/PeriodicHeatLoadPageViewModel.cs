@@ -162,8 +162,8 @@ public partial class PeriodicHeatLoadPageViewModel : BasePageViewModel
                 var currentCase = TimeSeriesDataFactory.CreatePeriodicHeatLoadData(
                     tsData: tsData,
                     resultPrefixDic: resultPrefixDic,
-                    heatingPeriod: heatingPeriod,
-                    coolingPeriod: coolingPeriod
+                    heating: heatingPeriod,
+                    cooling: coolingPeriod
                 );
                 // The file name is the stack group. All four series of one file share it, which
                 // puts them in one stack, and this is why duplicate file names are refused.
@@ -344,8 +344,8 @@ public partial class PeriodicHeatLoadPageViewModel : BasePageViewModel
                     var currentCase = TimeSeriesDataFactory.CreatePeriodicHeatLoadData(
                         tsData: periodicLoadCase.TimeSeriesData,
                         resultPrefixDic: resultPrefixDic,
-                        heatingPeriod: heatingPeriod,
-                        coolingPeriod: coolingPeriod
+                        heating: heatingPeriod,
+                        cooling: coolingPeriod
                     );
                     currentCase.StackGroupName = periodicLoadCase.StackGroupName;
                     // The recalculated loads are written back into the stored case. ItemChecked

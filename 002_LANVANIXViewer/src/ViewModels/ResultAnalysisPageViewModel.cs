@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DevExpress.Xpf.Core;
-using LANVANIXViewer.Utils;
 using LANVANIXViewer.Controls;
 using LANVANIXViewer.Models;
 using System.Reflection.Metadata;

@@ -22,9 +22,9 @@ public partial class SettingsPageViewModel : ObservableObject
     }
 
     /// <summary>
-    /// Not marked as a relay command, so the page's ResetSettingsCommand binding has no generated
-    /// command behind it.
+    /// The page's ResetSettingsCommand: restores the default settings and saves them.
     /// </summary>
+    [RelayCommand]
     public void ResetSettings()
     {
         this._settings!.Reset();

@@ -1,4 +1,3 @@
-using DevExpress.Charts.Native;
 using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Grid;
 using Microsoft.Win32;

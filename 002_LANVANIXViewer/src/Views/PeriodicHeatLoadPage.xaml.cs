@@ -1,5 +1,3 @@
-using DevExpress.Charts.Native;
-using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Grid;
 using Microsoft.Win32;

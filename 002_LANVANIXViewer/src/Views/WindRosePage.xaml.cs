@@ -13,9 +13,6 @@ using LANVANIXViewer.Helpers;
 using LANVANIXViewer.Models;
 using LANVANIXViewer.Navigation;
 using LANVANIXViewer.ViewModels;
-using LANVANIXViewer.Views.Annual;
-using LANVANIXViewer.Views.Monthly;
-using LANVANIXViewer.Views.Settings;
 
 namespace LANVANIXViewer.Views;
 

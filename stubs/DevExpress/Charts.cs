@@ -1,0 +1,291 @@
+// Plain stand-in for the DevExpress WPF charts (not served here): each part keeps what it is given
+// (diagram, series, points, axes, ranges, options) and draws nothing. The parts stay out of the
+// visual tree, so each takes its owner's DataContext for the bindings written on it.
+using System.Collections.ObjectModel;
+using System.Windows.Data;
+using System.Windows.Markup;
+using System.Windows.Media;
+using DevExpress.XtraPrinting;
+
+namespace DevExpress.Xpf.Charts
+{
+    internal static class ChartParts
+    {
+        public static T Adopt<T>(FrameworkElement owner, T part)
+        {
+            if (part is FrameworkElement element)
+            {
+                element.SetBinding(FrameworkElement.DataContextProperty,
+                    new Binding(nameof(FrameworkElement.DataContext)) { Source = owner });
+            }
+            return part;
+        }
+
+        public static ObservableCollection<T> Collection<T>(FrameworkElement owner)
+        {
+            var parts = new ObservableCollection<T>();
+            parts.CollectionChanged += (_, e) =>
+            {
+                foreach (var part in e.NewItems ?? Array.Empty<object>()) Adopt(owner, part);
+            };
+            return parts;
+        }
+    }
+
+    [ContentProperty(nameof(Diagram))]
+    public class ChartControl : Control
+    {
+        private XYDiagram2D? diagram;
+        private Legend? legend;
+
+        public ChartControl()
+        {
+            Legends = ChartParts.Collection<Legend>(this);
+        }
+
+        public XYDiagram2D? Diagram { get => diagram; set => diagram = ChartParts.Adopt(this, value); }
+
+        public Legend? Legend { get => legend; set => legend = ChartParts.Adopt(this, value); }
+
+        public ObservableCollection<Legend> Legends { get; }
+
+        public Palette Palette { get; set; } = new OfficePalette();
+
+        /// <summary>
+        /// The stand-in draws no points, so this is never raised.
+        /// </summary>
+        public event EventHandler<CustomDrawSeriesPointEventArgs>? CustomDrawSeriesPoint;
+
+        public void ExportToImage(string filePath, ImageExportOptions options) => options.Write(this, filePath);
+    }
+
+    public class CustomDrawSeriesPointEventArgs(SeriesPoint seriesPoint) : EventArgs
+    {
+        public SeriesPoint SeriesPoint { get; } = seriesPoint;
+
+        public string LabelText { get; set; } = "";
+    }
+
+    public class Legend : Control
+    {
+    }
+
+    [ContentProperty(nameof(Series))]
+    public class XYDiagram2D : FrameworkElement
+    {
+        private AxisX2D? axisX;
+        private AxisY2D? axisY;
+        private Pane? defaultPane;
+
+        public XYDiagram2D()
+        {
+            Series = ChartParts.Collection<Series>(this);
+            SecondaryAxesY = ChartParts.Collection<SecondaryAxisY2D>(this);
+        }
+
+        public ObservableCollection<Series> Series { get; }
+
+        public AxisX2D? AxisX { get => axisX; set => axisX = ChartParts.Adopt(this, value); }
+
+        public AxisY2D? AxisY { get => axisY; set => axisY = ChartParts.Adopt(this, value); }
+
+        public ObservableCollection<SecondaryAxisY2D> SecondaryAxesY { get; }
+
+        public Pane? DefaultPane { get => defaultPane; set => defaultPane = ChartParts.Adopt(this, value); }
+    }
+
+    public class Pane : FrameworkElement
+    {
+    }
+
+    public abstract class Axis2D : Control
+    {
+    }
+
+    public class AxisX2D : Axis2D
+    {
+        private Range? wholeRange;
+
+        public ManualDateTimeScaleOptions? DateTimeScaleOptions { get; set; }
+
+        public Range? WholeRange { get => wholeRange; set => wholeRange = ChartParts.Adopt(this, value); }
+    }
+
+    public class AxisY2D : Axis2D
+    {
+    }
+
+    public class SecondaryAxisY2D : AxisY2D
+    {
+    }
+
+    public class Range : FrameworkElement
+    {
+    }
+
+    public enum DateTimeMeasureUnit
+    {
+        Minute
+    }
+
+    public class ManualDateTimeScaleOptions
+    {
+        public DateTimeMeasureUnit MeasureUnit { get; set; }
+
+        public int MeasureUnitMultiplier { get; set; } = 1;
+    }
+
+    public abstract class Series : FrameworkElement
+    {
+        public static readonly DependencyProperty LabelsVisibilityProperty = DependencyProperty.Register(
+            nameof(LabelsVisibility), typeof(bool), typeof(Series), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty DataSourceProperty = DependencyProperty.Register(
+            nameof(DataSource), typeof(object), typeof(Series), new PropertyMetadata(null));
+
+        public bool Visible { get; set; } = true;
+
+        public string DisplayName { get; set; } = "";
+
+        public object? DataSource
+        {
+            get => GetValue(DataSourceProperty);
+            set => SetValue(DataSourceProperty, value);
+        }
+
+        public string ArgumentDataMember { get; set; } = "";
+
+        public string ValueDataMember { get; set; } = "";
+
+        public Axis2D? AxisY { get; set; }
+
+        public Brush? Brush { get; set; }
+
+        public string CrosshairLabelPattern { get; set; } = "";
+
+        public bool ToolTipEnabled { get; set; } = true;
+
+        public string ToolTipPointPattern { get; set; } = "";
+
+        public bool LabelsVisibility
+        {
+            get => (bool)GetValue(LabelsVisibilityProperty);
+            set => SetValue(LabelsVisibilityProperty, value);
+        }
+
+        public SeriesLabel? Label { get; set; }
+
+        public ObservableCollection<SeriesPoint> Points { get; } = [];
+    }
+
+    public class LineSeries2D : Series
+    {
+        public LineStyle? LineStyle { get; set; }
+    }
+
+    public class BoxPlotSeries2D : Series
+    {
+        public string MinValueDataMember { get; set; } = "";
+
+        public string MaxValueDataMember { get; set; } = "";
+
+        public string Quartile1ValueDataMember { get; set; } = "";
+
+        public string Quartile3ValueDataMember { get; set; } = "";
+
+        public string MedianValueDataMember { get; set; } = "";
+
+        public string MeanValueDataMember { get; set; } = "";
+
+        public bool MeanLineVisible { get; set; }
+
+        public string OutlierValuesDataMember { get; set; } = "";
+
+        public double BoxWidth { get; set; }
+
+        public double CapWidthPercentage { get; set; }
+    }
+
+    public class BarSideBySideStackedSeries2D : Series
+    {
+        public double BarWidth { get; set; }
+
+        public object? StackedGroup { get; set; }
+
+        public BorderlessSimpleBar2DModel? Model { get; set; }
+
+        public Bar2DAnimationBase? PointAnimation { get; set; }
+    }
+
+    public class BorderlessSimpleBar2DModel
+    {
+    }
+
+    public abstract class Bar2DAnimationBase
+    {
+        public TimeSpan Duration { get; set; }
+
+        public TimeSpan PointDelay { get; set; }
+
+        public TimeSpan BeginTime { get; set; }
+    }
+
+    public class Bar2DSlideFromTopAnimation : Bar2DAnimationBase
+    {
+    }
+
+    public class Bar2DFadeInAnimation : Bar2DAnimationBase
+    {
+    }
+
+    public class Bar2DGrowUpAnimation : Bar2DAnimationBase
+    {
+    }
+
+    public class SeriesLabel
+    {
+        public string TextPattern { get; set; } = "";
+    }
+
+    public class SeriesPoint(object argument, double value)
+    {
+        public object Argument { get; } = argument;
+
+        public double Value { get; } = value;
+    }
+
+    public class LineStyle
+    {
+        public double Thickness { get; set; } = 1;
+
+        public DashStyle? DashStyle { get; set; }
+    }
+
+    /// <summary>
+    /// A fixed list of colours that series take in turn.
+    /// </summary>
+    public abstract class Palette(params Color[] colors)
+    {
+        public Color this[int index] => colors[index];
+
+        public int Count => colors.Length;
+    }
+
+    public class OfficePalette() : Palette(Colors.RoyalBlue, Colors.DarkOrange, Colors.Gray, Colors.Gold,
+        Colors.SteelBlue, Colors.ForestGreen, Colors.Navy, Colors.SaddleBrown)
+    {
+    }
+
+    public enum ChartAnimationMode
+    {
+        None,
+        Dynamic
+    }
+
+    public enum ChartAnimationType
+    {
+        None,
+        FadeIn,
+        GrowUp
+    }
+}

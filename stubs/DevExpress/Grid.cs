@@ -1,0 +1,47 @@
+// Plain stand-in for the DevExpress tree view (not served here): an ItemsControl over its nodes;
+// checking or unchecking all nodes sets the check field of every node, children included, and
+// raises the node check-state event for each.
+using System.Collections;
+
+namespace DevExpress.Xpf.Grid
+{
+    public class TreeViewControl : ItemsControl
+    {
+        private bool nodesExpanded;
+
+        public string ChildNodesPath { get; set; } = "";
+
+        public string CheckBoxFieldName { get; set; } = "";
+
+        public bool ShowCheckBoxes { get; set; }
+
+        public event EventHandler<TreeViewNodeCheckStateChangedEventArgs>? NodeCheckStateChanged;
+
+        public void ExpandAllNodes() => nodesExpanded = true;
+
+        public void CollapseAllNodes() => nodesExpanded = false;
+
+        public void CheckAllNodes() => CheckAll(true);
+
+        public void UncheckAllNodes() => CheckAll(false);
+
+        private void CheckAll(bool value)
+        {
+            foreach (var node in Nodes(ItemsSource).ToList())
+            {
+                node.GetType().GetProperty(CheckBoxFieldName)?.SetValue(node, value);
+                NodeCheckStateChanged?.Invoke(this, new TreeViewNodeCheckStateChangedEventArgs(node, value));
+            }
+        }
+
+        private IEnumerable<object> Nodes(IEnumerable? nodes) => nodes is null ? [] : nodes.Cast<object>()
+            .SelectMany(node => Nodes(node.GetType().GetProperty(ChildNodesPath)?.GetValue(node) as IEnumerable).Prepend(node));
+    }
+
+    public class TreeViewNodeCheckStateChangedEventArgs(object node, bool? value) : EventArgs
+    {
+        public object Node { get; } = node;
+
+        public bool? Value { get; } = value;
+    }
+}
