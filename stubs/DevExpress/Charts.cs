@@ -1,7 +1,9 @@
 // Plain stand-in for the DevExpress WPF charts (not served here): each part keeps what it is given
 // (diagram, series, points, axes, ranges, options) and draws nothing. The parts stay out of the
 // visual tree, so each takes its owner's DataContext for the bindings written on it.
+using System.Collections;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -21,6 +23,10 @@ namespace DevExpress.Xpf.Charts
             return part;
         }
 
+        public static DependencyProperty Register<TOwner>(string name, Type type, object? defaultValue = null,
+            PropertyChangedCallback? changed = null, FrameworkPropertyMetadataOptions options = FrameworkPropertyMetadataOptions.None)
+            => DependencyProperty.Register(name, type, typeof(TOwner), new FrameworkPropertyMetadata(defaultValue, options, changed));
+
         public static ObservableCollection<T> Collection<T>(FrameworkElement owner)
         {
             var parts = new ObservableCollection<T>();
@@ -35,13 +41,25 @@ namespace DevExpress.Xpf.Charts
     [ContentProperty(nameof(Diagram))]
     public class ChartControl : Control
     {
+        public static readonly DependencyProperty CrosshairEnabledProperty = ChartParts.Register<ChartControl>(
+            nameof(CrosshairEnabled), typeof(bool), true);
+
         private XYDiagram2D? diagram;
         private Legend? legend;
 
         public ChartControl()
         {
             Legends = ChartParts.Collection<Legend>(this);
+            Titles = ChartParts.Collection<Title>(this);
         }
+
+        public bool CrosshairEnabled
+        {
+            get => (bool)GetValue(CrosshairEnabledProperty);
+            set => SetValue(CrosshairEnabledProperty, value);
+        }
+
+        public ObservableCollection<Title> Titles { get; }
 
         public XYDiagram2D? Diagram { get => diagram; set => diagram = ChartParts.Adopt(this, value); }
 
@@ -70,9 +88,23 @@ namespace DevExpress.Xpf.Charts
     {
     }
 
+    public class Title : ContentControl
+    {
+    }
+
     [ContentProperty(nameof(Series))]
     public class XYDiagram2D : FrameworkElement
     {
+        public static readonly DependencyProperty EnableAxisXNavigationProperty = ChartParts.Register<XYDiagram2D>(
+            nameof(EnableAxisXNavigation), typeof(bool), false);
+
+        /// <summary>
+        /// One series is made from SeriesItemTemplate for each item, with the item as its DataContext.
+        /// </summary>
+        public static readonly DependencyProperty SeriesItemsSourceProperty = ChartParts.Register<XYDiagram2D>(
+            nameof(SeriesItemsSource), typeof(IEnumerable), null, (d, e) => ((XYDiagram2D)d).OnSeriesItemsSourceChanged(e));
+
+        private readonly List<Series> itemSeries = [];
         private AxisX2D? axisX;
         private AxisY2D? axisY;
         private Pane? defaultPane;
@@ -81,9 +113,26 @@ namespace DevExpress.Xpf.Charts
         {
             Series = ChartParts.Collection<Series>(this);
             SecondaryAxesY = ChartParts.Collection<SecondaryAxisY2D>(this);
+            Panes = ChartParts.Collection<Pane>(this);
         }
 
+        public bool EnableAxisXNavigation
+        {
+            get => (bool)GetValue(EnableAxisXNavigationProperty);
+            set => SetValue(EnableAxisXNavigationProperty, value);
+        }
+
+        public IEnumerable? SeriesItemsSource
+        {
+            get => (IEnumerable?)GetValue(SeriesItemsSourceProperty);
+            set => SetValue(SeriesItemsSourceProperty, value);
+        }
+
+        public DataTemplate? SeriesItemTemplate { get; set; }
+
         public ObservableCollection<Series> Series { get; }
+
+        public ObservableCollection<Pane> Panes { get; }
 
         public AxisX2D? AxisX { get => axisX; set => axisX = ChartParts.Adopt(this, value); }
 
@@ -92,6 +141,26 @@ namespace DevExpress.Xpf.Charts
         public ObservableCollection<SecondaryAxisY2D> SecondaryAxesY { get; }
 
         public Pane? DefaultPane { get => defaultPane; set => defaultPane = ChartParts.Adopt(this, value); }
+
+        private void OnSeriesItemsSourceChanged(DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue is INotifyCollectionChanged oldItems) oldItems.CollectionChanged -= OnSeriesItemsChanged;
+            if (e.NewValue is INotifyCollectionChanged newItems) newItems.CollectionChanged += OnSeriesItemsChanged;
+            OnSeriesItemsChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
+        private void OnSeriesItemsChanged(object? sender, NotifyCollectionChangedEventArgs e)
+        {
+            foreach (var series in itemSeries) Series.Remove(series);
+            itemSeries.Clear();
+            foreach (var item in SeriesItemsSource ?? Array.Empty<object>())
+            {
+                if (SeriesItemTemplate?.LoadContent() is not Series series) continue;
+                Series.Add(series);
+                series.DataContext = item;
+                itemSeries.Add(series);
+            }
+        }
     }
 
     public class Pane : FrameworkElement
@@ -100,15 +169,34 @@ namespace DevExpress.Xpf.Charts
 
     public abstract class Axis2D : Control
     {
+        public static readonly DependencyProperty GridSpacingProperty = ChartParts.Register<Axis2D>(
+            nameof(GridSpacing), typeof(double), 1.0);
+
+        private AxisTitle? title;
+        private Range? wholeRange;
+
+        public AxisTitle? Title { get => title; set => title = ChartParts.Adopt(this, value); }
+
+        public Range? WholeRange { get => wholeRange; set => wholeRange = ChartParts.Adopt(this, value); }
+
+        public double GridSpacing
+        {
+            get => (double)GetValue(GridSpacingProperty);
+            set => SetValue(GridSpacingProperty, value);
+        }
+    }
+
+    public class AxisTitle : ContentControl
+    {
     }
 
     public class AxisX2D : Axis2D
     {
-        private Range? wholeRange;
+        private Range? visualRange;
 
         public ManualDateTimeScaleOptions? DateTimeScaleOptions { get; set; }
 
-        public Range? WholeRange { get => wholeRange; set => wholeRange = ChartParts.Adopt(this, value); }
+        public Range? VisualRange { get => visualRange; set => visualRange = ChartParts.Adopt(this, value); }
     }
 
     public class AxisY2D : Axis2D
@@ -121,6 +209,21 @@ namespace DevExpress.Xpf.Charts
 
     public class Range : FrameworkElement
     {
+        public static readonly DependencyProperty MinValueProperty = ChartParts.Register<Range>(nameof(MinValue), typeof(object));
+
+        public static readonly DependencyProperty MaxValueProperty = ChartParts.Register<Range>(nameof(MaxValue), typeof(object));
+
+        public object? MinValue
+        {
+            get => GetValue(MinValueProperty);
+            set => SetValue(MinValueProperty, value);
+        }
+
+        public object? MaxValue
+        {
+            get => GetValue(MaxValueProperty);
+            set => SetValue(MaxValueProperty, value);
+        }
     }
 
     public enum DateTimeMeasureUnit
@@ -137,15 +240,21 @@ namespace DevExpress.Xpf.Charts
 
     public abstract class Series : FrameworkElement
     {
-        public static readonly DependencyProperty LabelsVisibilityProperty = DependencyProperty.Register(
-            nameof(LabelsVisibility), typeof(bool), typeof(Series), new PropertyMetadata(false));
+        public static readonly DependencyProperty LabelsVisibilityProperty = ChartParts.Register<Series>(nameof(LabelsVisibility), typeof(bool), false);
 
-        public static readonly DependencyProperty DataSourceProperty = DependencyProperty.Register(
-            nameof(DataSource), typeof(object), typeof(Series), new PropertyMetadata(null));
+        public static readonly DependencyProperty DataSourceProperty = ChartParts.Register<Series>(nameof(DataSource), typeof(object));
+
+        public static readonly DependencyProperty DisplayNameProperty = ChartParts.Register<Series>(nameof(DisplayName), typeof(string), "");
+
+        public static readonly DependencyProperty BrushProperty = ChartParts.Register<Series>(nameof(Brush), typeof(Brush));
 
         public bool Visible { get; set; } = true;
 
-        public string DisplayName { get; set; } = "";
+        public string DisplayName
+        {
+            get => (string)GetValue(DisplayNameProperty);
+            set => SetValue(DisplayNameProperty, value);
+        }
 
         public object? DataSource
         {
@@ -159,7 +268,13 @@ namespace DevExpress.Xpf.Charts
 
         public Axis2D? AxisY { get; set; }
 
-        public Brush? Brush { get; set; }
+        public Pane? Pane { get; set; }
+
+        public Brush? Brush
+        {
+            get => (Brush?)GetValue(BrushProperty);
+            set => SetValue(BrushProperty, value);
+        }
 
         public string CrosshairLabelPattern { get; set; } = "";
 
@@ -185,6 +300,9 @@ namespace DevExpress.Xpf.Charts
 
     public class BoxPlotSeries2D : Series
     {
+        public static readonly DependencyProperty OutlierValuesDataMemberProperty = ChartParts.Register<BoxPlotSeries2D>(
+            nameof(OutlierValuesDataMember), typeof(string), "");
+
         public string MinValueDataMember { get; set; } = "";
 
         public string MaxValueDataMember { get; set; } = "";
@@ -199,7 +317,11 @@ namespace DevExpress.Xpf.Charts
 
         public bool MeanLineVisible { get; set; }
 
-        public string OutlierValuesDataMember { get; set; } = "";
+        public string OutlierValuesDataMember
+        {
+            get => (string)GetValue(OutlierValuesDataMemberProperty);
+            set => SetValue(OutlierValuesDataMemberProperty, value);
+        }
 
         public double BoxWidth { get; set; }
 

@@ -11,6 +11,8 @@ namespace DevExpress.Xpf.Grid
 
         public string ChildNodesPath { get; set; } = "";
 
+        public string TreeViewFieldName { get => DisplayMemberPath; set => DisplayMemberPath = value; }
+
         public string CheckBoxFieldName { get; set; } = "";
 
         public bool ShowCheckBoxes { get; set; }

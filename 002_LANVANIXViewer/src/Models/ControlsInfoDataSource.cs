@@ -13,6 +13,10 @@ public class ControlsInfoDataSource
     {
         ["Weather Data"] =
         [
+            new("Annual", "Charts time-series of temperature, humidity, solar/atmospheric radiation, wind direction and speed.", typeof(AnnualPage)),
+            new("Daily Average", "Charts annual trends of daily mean, max, min weather values and solar radiation.", typeof(DailyAveragePage)),
+            new("Box Plot", "Monthly box plots of temperature, relative and absolute humidity.", typeof(BoxPlotPage)),
+            new("Climograph", "Charts site-specific climate to support comfort analysis and design considerations across regions.", typeof(ClimographPage)),
             new("Wind Rose", "Charts annual and monthly wind direction and speed frequency by azimuth.", typeof(WindRosePage)),
         ],
         ["Result Analysis"] =

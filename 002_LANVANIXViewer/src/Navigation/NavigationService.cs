@@ -28,6 +28,10 @@ public class NavigationService(Frame frame) : INavigationService
   {
     nameof(DashboardPage) => new DashboardPage(new DashboardPageViewModel(this)),
     nameof(WeatherDataPage) => new WeatherDataPage { DataContext = new WeatherDataPageViewModel(this) },
+    nameof(AnnualPage) => new AnnualPage(new AnnualPageViewModel()),
+    nameof(DailyAveragePage) => new DailyAveragePage(new DailyAveragePageViewModel()),
+    nameof(BoxPlotPage) => new BoxPlotPage(new BoxPlotPageViewModel()),
+    nameof(ClimographPage) => new ClimographPage(new ClimographPageViewModel()),
     nameof(WindRosePage) => new WindRosePage(new WindRosePageViewModel()),
     nameof(ResultAnalysisPage) => new ResultAnalysisPage(new ResultAnalysisPageViewModel(this)),
     nameof(HeatingAndCoolingLoadPage) => new HeatingAndCoolingLoadPage(new HeatingAndCoolingLoadPageViewModel()),

@@ -1,0 +1,40 @@
+using Notifications.Wpf.Core;
+using System.Windows.Controls;
+using System.Windows.Input;
+using LANVANIXViewer.Helpers;
+using LANVANIXViewer.ViewModels;
+
+namespace LANVANIXViewer.Views
+{
+    /// <summary>
+    /// Monthly box plots of the temperature and humidity of the weather file dropped on the page.
+    /// </summary>
+    public partial class BoxPlotPage : Page
+    {
+        public BoxPlotPageViewModel ViewModel { get; }
+
+        readonly NotificationManager notificationManager = new();
+
+        public BoxPlotPage(BoxPlotPageViewModel viewModel)
+        {
+            InitializeComponent();
+
+            viewModel.MessageBoxService = new MessageBoxService();
+            ViewModel = viewModel;
+            DataContext = this;
+
+            Focusable = true;
+            Focus();
+        }
+
+        private void Page_DragOver(object sender, DragEventArgs e) => ChartPageInput.DragOver(e);
+
+        private void Page_Drop(object sender, DragEventArgs e) => ChartPageInput.Drop(this, e, ViewModel.LoadFileCommand);
+
+        private async void Page_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (ChartPageInput.IsSaveShortcut(e))
+                await Utility.CaptureChartAndNotifyAsync(chartControl, notificationManager, ViewModel.PageTitle);
+        }
+    }
+}
