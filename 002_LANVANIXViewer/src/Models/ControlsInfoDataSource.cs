@@ -21,9 +21,11 @@ public class ControlsInfoDataSource
         ],
         ["Result Analysis"] =
         [
+            new("Room Temp and Humidity", "Charts time-series of room temperature, humidity, and surface temperature.", typeof(RoomTempAndHumidityPage)),
             new("Heating and Cooling Load", "Charts sensible/latent heating and cooling loads over time for selected rooms.", typeof(HeatingAndCoolingLoadPage)),
             new("PMV/SET", "Charts time-series of PMV and SET* for room-level comfort assessment.", typeof(PMVSETPage)),
             new("Heatmap", "Annual heat map of indoor temperature, humidity, PMV, and SET* for thermal comfort assessment.", typeof(HeatmapPage)),
+            new("Result Box Plot", "Monthly boxplots of room temperature and humidity for indoor thermal analysis.", typeof(ResultBoxPlotPage)),
             new("Monthly Heat Load", "Charts monthly/annual sensible and latent heating and cooling loads per room or building.", typeof(MonthlyHeatLoadPage)),
             new("Periodic Heat Load", "Charts total sensible and latent heating/cooling loads over selected periods.", typeof(PeriodicHeatLoadPage)),
             new("Integrated Load", "Charts integrated heating/cooling loads from transmission, solar gain, and ventilation.", typeof(IntegratedLoadPage)),

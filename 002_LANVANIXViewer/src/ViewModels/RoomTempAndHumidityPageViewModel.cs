@@ -304,7 +304,7 @@ public partial class RoomTempAndHumidityPageViewModel : BasePageViewModel
 
                     LANVANIXViewer.Helpers.Utility.AddSeries(roomNode, room.Temperature,
                         RoomTempAndHumidityDiagram, AxisyTemp!, "Temp.",
-                        showSeries: isChecked, @"{S}\t {V: #0.0} C", color);
+                        showSeries: isChecked, "{S}\t {V: #0.0} C", color);
 
                     colorIndex++;
                 }
@@ -315,7 +315,7 @@ public partial class RoomTempAndHumidityPageViewModel : BasePageViewModel
 
                     LANVANIXViewer.Helpers.Utility.AddSeries(roomNode, room.RelHumidity,
                         RoomTempAndHumidityDiagram, AxisyRelHumidity!, "RH",
-                        showSeries: isChecked, @"{S}\t {V: #0.0} %", color);
+                        showSeries: isChecked, "{S}\t {V: #0.0} %", color);
 
                     colorIndex++;
                 }
@@ -325,7 +325,7 @@ public partial class RoomTempAndHumidityPageViewModel : BasePageViewModel
                     var color = palette[colorIndex % palette.Count].ToSolidColorBrush();
                     LANVANIXViewer.Helpers.Utility.AddSeries(roomNode, room.AbsHumidity,
                         RoomTempAndHumidityDiagram, AxisyAbsHumidity!, "AH",
-                        showSeries: isChecked, @"{S}\t {V: #0.0} g/kg'", color);
+                        showSeries: isChecked, "{S}\t {V: #0.0} g/kg'", color);
 
                     colorIndex++;
                 }
@@ -340,7 +340,7 @@ public partial class RoomTempAndHumidityPageViewModel : BasePageViewModel
                         var color = palette[colorIndex % palette.Count].ToSolidColorBrush();
                         LANVANIXViewer.Helpers.Utility.AddSeries(roomNode, kvp.Value,
                             RoomTempAndHumidityDiagram, AxisyTemp!, "Surf " + kvp.Key,
-                            showSeries: isChecked, @"{S}\t {V: #0.0} C", color);
+                            showSeries: isChecked, "{S}\t {V: #0.0} C", color);
 
                         colorIndex++;
                     }

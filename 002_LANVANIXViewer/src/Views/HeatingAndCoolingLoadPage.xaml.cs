@@ -46,6 +46,9 @@ namespace LANVANIXViewer.Views
 
         } // End of constructor HeatingAndCoolingLoadPage
 
+        private void treeView_NodeCheckStateChanged(object sender, DevExpress.Xpf.Grid.TreeViewNodeCheckStateChangedEventArgs e)
+            => ViewModel.OnCheckStateChanged((RoomTreeNode)e.Node, e.Value!);
+
 
         private void Page_DragOver(object sender, DragEventArgs e)
         {

@@ -48,6 +48,9 @@ namespace LANVANIXViewer.Views
             Focus(); // ✅ Ensures the page can receive shortcuts
         }
 
+        private void treeView_NodeCheckStateChanged(object sender, TreeViewNodeCheckStateChangedEventArgs e)
+            => ViewModel.OnCheckStateChanged((RoomTreeNode)e.Node, e.Value!);
+
         private void Page_DragOver(object sender, DragEventArgs e)
         {
             // Accept only file drops
