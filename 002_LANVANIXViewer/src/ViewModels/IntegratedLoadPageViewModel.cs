@@ -88,7 +88,7 @@ namespace LANVANIXViewer.ViewModels
             // Only these three load kinds are integrated. The result is stored in a field because
             // ReloadChart reuses it.
             resultPrefixDic = DataFileColumns.ResultPrefixDic
-                .Where(kv => kv.Key == "Ventilation Load" || kv.Key == "Heat Transmission Load" || kv.Key == "Solar Heat Gain")
+                .Where(kv => kv.Key == "Ventilation Load" || kv.Key == "Transmitted Heat Load" || kv.Key == "Solar Heat Gain")
                 .ToDictionary(kv => kv.Key, kv => kv.Value);
 
             await Task.Run(() =>
@@ -131,8 +131,6 @@ namespace LANVANIXViewer.ViewModels
                         errorMessage += "The end date of the Integration period has been updated to the end of the data.\n";
                     }
 
-                    Settings.Result.IntegratedLoad.IntegrationPeriodRangeStart = start.Value;
-                    Settings.Result.IntegratedLoad.IntegrationPeriodRangeEnd = end.Value;
                     // The whole range limits always follow the bounds of the file just loaded.
                     Settings.Result.IntegratedLoad.WholeRangeStartLimit = start.Value;
                     Settings.Result.IntegratedLoad.WholeRangeEndLimit = end.Value;
@@ -499,6 +497,8 @@ namespace LANVANIXViewer.ViewModels
                         var period = new Period(Settings.Result.IntegratedLoad.IntegrationPeriodRangeStart, Settings.Result.IntegratedLoad.IntegrationPeriodRangeEnd);
                         var currentCase = TimeSeriesDataFactory.CreateIntegratedLoadData(periodicLoadCase.TimeSeriesData, resultPrefixDic, period);
                         currentCase.StackGroupName = periodicLoadCase.StackGroupName;
+                        periodicLoadCase.HeatingPeriodLoad = currentCase.HeatingPeriodLoad;
+                        periodicLoadCase.CoolingPeriodLoad = currentCase.CoolingPeriodLoad;
 
                         AddChart(currentCase);
                     }

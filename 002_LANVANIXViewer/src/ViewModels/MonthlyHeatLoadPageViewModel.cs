@@ -409,6 +409,7 @@ namespace LANVANIXViewer.ViewModels
                     var message = $"No LANVANIX calculation results were found in the file.\r{ex.ToString()}";
                     // Error Message
                     MessageBoxService?.Show(message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    if (stackGroupNames.Count > 0) stackGroupNames.RemoveAt(stackGroupNames.Count - 1);
                 }
                 catch (Exception ex)
                 {
@@ -547,6 +548,7 @@ namespace LANVANIXViewer.ViewModels
 
                         // Add chart
                         currentCase.StackGroupName = data.StackGroupName;
+                        data.Rooms = currentCase.Rooms;
                         AddChart(currentCase);
                     }
                 }
