@@ -31,15 +31,16 @@ public class ParserRuleTests
     }
 
     [Fact]
-    public void PeriodFilter_StartAfterEnd_KeepsBothTails()
+    public void PeriodFilter_StartAfterEnd_WrapsTheYearEnd()
     {
-        var ts = Load("date and time,shl-r01", Rows(Jan1, Hour, 6, (i, _) => $"{1000000 * (i + 1)}"));
+        // One row a day through 2023 at 1000 W: one day is 24000 Wh = 0.0864 GJ.
+        var ts = Load("date and time,shl-r01", Rows(Jan1, TimeSpan.FromDays(1), 365, (_, _) => "1000"));
 
-        // From 04:00 on and up to 01:00: rows 0, 1, 4 and 5, that is 1 + 2 + 5 + 6 MWh.
+        // 1 November to 31 March: November and December (61 days), January to March (90 days).
         var loads = TimeSeriesDataFactory.CreatePeriodicHeatLoadData(ts, Prefixes("Sensible Heat"),
-            new Period(Jan1.AddHours(4), Jan1.AddHours(1)), new Period(Jan1, Jan1.AddHours(5)));
+            new Period(new DateTime(2023, 11, 1), new DateTime(2023, 3, 31)), new Period(Jan1, Jan1));
 
-        Assert.Equal(14 * 3.6, loads.HeatingPeriodLoad!.Rooms[0].HeatLoad!.HeatingSensibleLoad, 9);
+        Assert.Equal(151 * 0.0864, loads.HeatingPeriodLoad!.Rooms[0].HeatLoad!.HeatingSensibleLoad, 9);
     }
 
     [Theory]
