@@ -298,6 +298,11 @@ namespace DevExpress.Xpf.Charts
         public LineStyle? LineStyle { get; set; }
     }
 
+    /// <summary>A line series that joins its points in data order instead of sorting them by argument.</summary>
+    public class LineScatterSeries2D : LineSeries2D
+    {
+    }
+
     public class BoxPlotSeries2D : Series
     {
         public static readonly DependencyProperty OutlierValuesDataMemberProperty = ChartParts.Register<BoxPlotSeries2D>(
@@ -337,6 +342,37 @@ namespace DevExpress.Xpf.Charts
         public BorderlessSimpleBar2DModel? Model { get; set; }
 
         public Bar2DAnimationBase? PointAnimation { get; set; }
+    }
+
+    public class BarStackedSeries2D : Series
+    {
+        /// <summary>Attached to a pane: the label over each stack of bars; it takes the pane's DataContext.</summary>
+        public static readonly DependencyProperty TotalLabelProperty = DependencyProperty.RegisterAttached(
+            "TotalLabel", typeof(StackedBarTotalLabel), typeof(BarStackedSeries2D),
+            new PropertyMetadata(null, (d, e) => ChartParts.Adopt((FrameworkElement)d, e.NewValue)));
+
+        public static StackedBarTotalLabel? GetTotalLabel(Pane pane) => (StackedBarTotalLabel?)pane.GetValue(TotalLabelProperty);
+
+        public static void SetTotalLabel(Pane pane, StackedBarTotalLabel? value) => pane.SetValue(TotalLabelProperty, value);
+    }
+
+    public class StackedBarTotalLabel : FrameworkElement
+    {
+        public static readonly DependencyProperty VisibleProperty = ChartParts.Register<StackedBarTotalLabel>(nameof(Visible), typeof(bool), false);
+
+        public static readonly DependencyProperty TextPatternProperty = ChartParts.Register<StackedBarTotalLabel>(nameof(TextPattern), typeof(string), "");
+
+        public bool Visible
+        {
+            get => (bool)GetValue(VisibleProperty);
+            set => SetValue(VisibleProperty, value);
+        }
+
+        public string TextPattern
+        {
+            get => (string)GetValue(TextPatternProperty);
+            set => SetValue(TextPatternProperty, value);
+        }
     }
 
     public class BorderlessSimpleBar2DModel

@@ -20,7 +20,7 @@ for (int i = 0; i < args.Length; i++)
 {
     switch (args[i])
     {
-        case "--radialaxis-max": radialAxisMax = double.Parse(args[++i], CultureInfo.InvariantCulture); break;
+        case "--radialaxis-max": radialAxisMax = double.Parse(args[++i], CultureInfo.CurrentCulture); break;
         case "--no-radialaxis_autorange": autoRange = false; break;
         case "--full-month-coverage": fullMonthCoverage = true; break;
         case "--fixed-days-threshold": fixedDaysThreshold = int.Parse(args[++i], CultureInfo.InvariantCulture); break;

@@ -79,7 +79,6 @@ namespace LANVANIXViewer.Helpers
                 MedianValueDataMember = nameof(BoxPlotData.Median),
                 MeanValueDataMember = nameof(BoxPlotData.Mean),
                 MeanLineVisible = true,
-                OutlierValuesDataMember = nameof(BoxPlotData.Outliers),
                 BoxWidth = 0.5, /* 너비 비율(0~1) : 해당 박스 플롯의 너비가 그룹 너비에서 차지하는 비율을 지정합니다. 이때 그룹 너비는 한 Argument의 너비와 같습니다. 기본값은 0.7 */
                 CapWidthPercentage = 50, /* Min-Max 위, 아래 선의 길이 퍼센트. 기본값은 25 */
                 AxisY = axisy,
@@ -87,6 +86,9 @@ namespace LANVANIXViewer.Helpers
                 CrosshairLabelPattern = tooltipPattern,
                 Brush = solidColorBrush
             };
+            // The outliers follow the page's Show Outliers setting.
+            series.SetBinding(BoxPlotSeries2D.OutlierValuesDataMemberProperty,
+                new System.Windows.Data.Binding(nameof(ResultBoxPlot.OutlierDataMember)) { Source = LANVANIXViewer.Settings.Settings.Instance.Result.ResultBoxPlot });
             diagram.Series.Add(series);
 
             // The child node keeps a reference to its series and starts with the same visibility,
@@ -285,6 +287,7 @@ namespace LANVANIXViewer.Helpers
                 case "TIFF": format = DXImageFormat.Tiff; break;
                 default: format = DXImageFormat.Png; break;
             }
+            filePath = Path.ChangeExtension(filePath, format == DXImageFormat.Png ? ".png" : Settings.ExportImageFormat.ToLower());
             ImageExportOptions options = new(format)
             {
                 Resolution = Settings.ExportImageDPI,

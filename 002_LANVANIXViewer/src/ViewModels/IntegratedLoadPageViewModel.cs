@@ -158,6 +158,7 @@ namespace LANVANIXViewer.ViewModels
                     periodicLoadCases.Add(currentCase);
 
                     CurrentFilePath = filePath;
+                    if (errorMessage != "") MessageBoxService?.Show(errorMessage, "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
                 catch (ArgumentNullException ex)
                 {
@@ -432,7 +433,7 @@ namespace LANVANIXViewer.ViewModels
             {
                 item.IsChecked = true;
             }
-            SelectAllCommand.NotifyCanExecuteChanged();
+            ItemChecked(null);
         }
 
         private bool CanUnselectAll()
@@ -448,7 +449,7 @@ namespace LANVANIXViewer.ViewModels
             {
                 item.IsChecked = false;
             }
-            UnselectAllCommand.NotifyCanExecuteChanged();
+            ItemChecked(null);
         }
 
         private bool CanClearChart()

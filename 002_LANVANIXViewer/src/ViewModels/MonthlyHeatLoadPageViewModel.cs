@@ -403,6 +403,7 @@ namespace LANVANIXViewer.ViewModels
                     // reading the file again.
                     currentCase.FilePath = filePath;
                     currentCase.TimeSeriesData = tsData;
+                    CurrentFilePath = filePath;
                 }
                 catch (ArgumentNullException ex)
                 {
@@ -788,12 +789,10 @@ namespace LANVANIXViewer.ViewModels
         {
             foreach (var each in RoomItems)
             {
-                // Setting IsChecked does not redraw the chart here; the totals are recomputed only
-                // through ItemChecked.
                 each.IsChecked = true;
             }
 
-            SelectAllCommand.NotifyCanExecuteChanged();
+            ItemChecked(null);
         }
 
         private bool CanUnselectAll()
@@ -813,7 +812,7 @@ namespace LANVANIXViewer.ViewModels
                 each.IsChecked = false;
             }
 
-            UnselectAllCommand.NotifyCanExecuteChanged();
+            ItemChecked(null);
         }
 
         private bool CanClearChart()

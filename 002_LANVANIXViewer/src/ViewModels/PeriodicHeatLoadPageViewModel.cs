@@ -194,6 +194,7 @@ public partial class PeriodicHeatLoadPageViewModel : BasePageViewModel
                 // list.
                 periodicLoadCases.Add(currentCase);
                 CurrentFilePath = filePath;
+                if (updateMessage != "") MessageBoxService?.Show(updateMessage, "Information", MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (ArgumentNullException e)
             {
@@ -504,7 +505,7 @@ public partial class PeriodicHeatLoadPageViewModel : BasePageViewModel
         {
             roomItem.IsChecked = true;
         }
-        SelectAllCommand.NotifyCanExecuteChanged();
+        ItemChecked(null);
     }
     private bool CanUnselectAll()
     {
@@ -519,7 +520,7 @@ public partial class PeriodicHeatLoadPageViewModel : BasePageViewModel
         {
             roomItem.IsChecked = false;
         }
-        UnselectAllCommand.NotifyCanExecuteChanged();
+        ItemChecked(null);
     }
 
     List<string> stackGroupNames = new List<string>();

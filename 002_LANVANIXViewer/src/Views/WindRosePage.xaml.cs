@@ -44,6 +44,8 @@ public partial class WindRosePage : Page
         var environment = await CoreWebView2Environment.CreateAsync(null, savePath);
 
         await webView2.EnsureCoreWebView2Async(environment);
+        // Source follows the view model only now, so WebView2 never starts with its default environment.
+        webView2.SetBinding(WebView2.SourceProperty, webView2 == webView2_annual ? "ViewModel.AnnualWindRoseUri" : "ViewModel.MonthlyWindRoseUri");
 
         // This tunnelling handler runs after the page's own PreviewKeyDown. Marking the key
         // handled here keeps Ctrl+Shift+S from reaching the browser content.
