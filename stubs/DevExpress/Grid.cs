@@ -2,6 +2,7 @@
 // checking or unchecking all nodes sets the check field of every node, children included, and
 // raises the node check-state event for each.
 using System.Collections;
+using DevExpress.Xpf.Grid.TreeList;
 
 namespace DevExpress.Xpf.Grid
 {
@@ -15,9 +16,9 @@ namespace DevExpress.Xpf.Grid
 
         public string CheckBoxFieldName { get; set; } = "";
 
-        public bool ShowCheckBoxes { get; set; }
+        public bool ShowCheckboxes { get; set; }
 
-        public event EventHandler<TreeViewNodeCheckStateChangedEventArgs>? NodeCheckStateChanged;
+        public event EventHandler<TreeViewNodeEventArgs>? NodeCheckStateChanged;
 
         public void ExpandAllNodes() => nodesExpanded = true;
 
@@ -32,7 +33,7 @@ namespace DevExpress.Xpf.Grid
             foreach (var node in Nodes(ItemsSource).ToList())
             {
                 node.GetType().GetProperty(CheckBoxFieldName)?.SetValue(node, value);
-                NodeCheckStateChanged?.Invoke(this, new TreeViewNodeCheckStateChangedEventArgs(node, value));
+                NodeCheckStateChanged?.Invoke(this, new TreeViewNodeEventArgs(new TreeListNode(node, value)));
             }
         }
 
@@ -40,10 +41,18 @@ namespace DevExpress.Xpf.Grid
             .SelectMany(node => Nodes(node.GetType().GetProperty(ChildNodesPath)?.GetValue(node) as IEnumerable).Prepend(node));
     }
 
-    public class TreeViewNodeCheckStateChangedEventArgs(object node, bool? value) : EventArgs
+    public class TreeListNode(object content, bool? isChecked)
     {
-        public object Node { get; } = node;
+        public object Content { get; } = content;
 
-        public bool? Value { get; } = value;
+        public bool? IsChecked { get; } = isChecked;
+    }
+}
+
+namespace DevExpress.Xpf.Grid.TreeList
+{
+    public class TreeViewNodeEventArgs(TreeListNode node) : EventArgs
+    {
+        public TreeListNode Node { get; } = node;
     }
 }

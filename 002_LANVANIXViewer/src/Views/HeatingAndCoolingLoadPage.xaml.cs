@@ -46,8 +46,8 @@ namespace LANVANIXViewer.Views
 
         } // End of constructor HeatingAndCoolingLoadPage
 
-        private void treeView_NodeCheckStateChanged(object sender, DevExpress.Xpf.Grid.TreeViewNodeCheckStateChangedEventArgs e)
-            => ViewModel.OnCheckStateChanged((RoomTreeNode)e.Node, e.Value!);
+        private void treeView_NodeCheckStateChanged(object sender, DevExpress.Xpf.Grid.TreeList.TreeViewNodeEventArgs e)
+            => ViewModel.OnCheckStateChanged((RoomTreeNode)e.Node.Content, e.Node.IsChecked!);
 
 
         private void Page_DragOver(object sender, DragEventArgs e)

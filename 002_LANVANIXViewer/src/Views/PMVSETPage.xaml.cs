@@ -1,5 +1,6 @@
 using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Grid;
+using DevExpress.Xpf.Grid.TreeList;
 using Microsoft.Win32;
 using Notifications.Wpf.Core;
 using System;
@@ -48,8 +49,8 @@ namespace LANVANIXViewer.Views
             Focus(); // ✅ Ensures the page can receive shortcuts
         }
 
-        private void treeView_NodeCheckStateChanged(object sender, TreeViewNodeCheckStateChangedEventArgs e)
-            => ViewModel.OnCheckStateChanged((RoomTreeNode)e.Node, e.Value!);
+        private void treeView_NodeCheckStateChanged(object sender, TreeViewNodeEventArgs e)
+            => ViewModel.OnCheckStateChanged((RoomTreeNode)e.Node.Content, e.Node.IsChecked!);
 
         private void Page_DragOver(object sender, DragEventArgs e)
         {

@@ -1,4 +1,5 @@
 using DevExpress.Xpf.Grid;
+using DevExpress.Xpf.Grid.TreeList;
 using Notifications.Wpf.Core;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -38,8 +39,8 @@ namespace LANVANIXViewer.Views
             Focus();
         }
 
-        private void treeView_NodeCheckStateChanged(object sender, TreeViewNodeCheckStateChangedEventArgs e)
-            => ViewModel.OnCheckStateChanged((RoomTreeNode)e.Node, e.Value!);
+        private void treeView_NodeCheckStateChanged(object sender, TreeViewNodeEventArgs e)
+            => ViewModel.OnCheckStateChanged((RoomTreeNode)e.Node.Content, e.Node.IsChecked!);
 
         private void Page_DragOver(object sender, DragEventArgs e) => ChartPageInput.DragOver(e);
 
