@@ -30,6 +30,17 @@ public class ParserRuleTests
         Assert.Equal(months, boxes.Select(b => b.Argument));
     }
 
+    // Ten daily rows from 10 January: the only month is incomplete under either rule.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void PartOfOneMonth_LeavesNoMonth(bool fullMonthCoverage)
+    {
+        var df = Load("date and time,otm", Rows(Jan1.AddDays(9), TimeSpan.FromDays(1), 10, (i, _) => $"{i}")).DataFrame;
+
+        Assert.Empty(TimeSeriesDataFactory.CreateBoxPlotData(df, "otm", fullMonthCoverage, 15));
+    }
+
     [Fact]
     public void PeriodFilter_StartAfterEnd_WrapsTheYearEnd()
     {
@@ -76,6 +87,15 @@ public class ParserRuleTests
         var error = Assert.Throws<InvalidDataException>(() => TimeSeriesDataFactory.Load(path));
 
         Assert.Contains("otm", error.Message);
+    }
+
+    [Fact]
+    public void EmptyCell_BecomesNaNAndKeepsTheRowsAfterIt()
+    {
+        var ts = Load("date and time,otm,orh", Rows(Jan1, Hour, 5, (i, _) => i == 1 ? ",3" : $"{i},{i + 2}"));
+
+        Assert.Equal(5, ts.DataFrame.Rows.Count);
+        Assert.Equal([0.0, double.NaN, 2, 3, 4], ts.DataColumnsDic["otm"].Select(v => v.Value));
     }
 
     [Fact]

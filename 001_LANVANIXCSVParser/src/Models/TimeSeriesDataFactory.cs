@@ -60,7 +60,7 @@ public static class TimeSeriesDataFactory
         csvLines[0] = string.Join(",", headers);
 
         // Remove empty lines
-        var cleanedLines = csvLines.AsParallel()
+        var cleanedLines = csvLines.AsParallel().AsOrdered()
             .Where(line => !Regex.IsMatch(line, @"^\s*(,\s*)+$"))
             .ToArray();
 
@@ -165,11 +165,12 @@ public static class TimeSeriesDataFactory
 
                 foreach (var value in column)
                 {
-                    // Reading stops at the first null cell. Such a column can end up shorter than
-                    // the DateTime column, and its later rows are dropped.
+                    // An empty cell becomes NaN, so the column keeps one value per row, as long as
+                    // the DateTime column.
                     if (value == null)
                     {
-                        break;
+                        values.Add(double.NaN);
+                        continue;
                     }
 
                     // Parsing uses the current culture, so a decimal comma or point is read
@@ -1290,8 +1291,8 @@ public static class TimeSeriesDataFactory
     {
         if (fullMonthCoverage)
         {
-            // First and Last throw when there are no groups; after the first group is removed, the
-            // last group may be that same month.
+            // First throws when there are no groups; when the first group was the only month and
+            // has been removed, no month is left.
             var firstGroup = groups.First();
             var start = (DateTime)firstGroup.First()["DateTime"];
             if (!(start.Day == 1 && start.Hour == 0 && start.Minute == 0 && start.Second == 0))
@@ -1299,6 +1300,7 @@ public static class TimeSeriesDataFactory
                 groups.Remove(firstGroup);
             }
 
+            if (groups.Count == 0) return;
             var lastGroup = groups.Last();
             var lastTime = (DateTime)lastGroup.Last()["DateTime"];
             // timeSpan is in hours; for example, a last row at 31 Jan 23:00 with a 1 h step gives
@@ -1329,6 +1331,7 @@ public static class TimeSeriesDataFactory
                 groups.Remove(firstGroup);
             }
 
+            if (groups.Count == 0) return;
             var lastGroup = groups.Last();
             if (lastGroup.Select(row => ((DateTime)row["DateTime"]).Day).Distinct().Count() < fixedDaysThreshold)
             {
