@@ -41,6 +41,34 @@ namespace LANVANIXViewer.Helpers
             bool inCodeBlock = false;
             List<string>? tableLines = null;
             List<string>? codeBlockLines = null;
+
+            // Adds the open paragraph, list and table to the document. Each line that starts
+            // another kind of block calls it first, so at most one of the three is open and the
+            // blocks keep the order of their lines.
+            void FlushOpenBlocks()
+            {
+                if (currentParagraph != null && currentParagraph.Inlines.Count > 0)
+                {
+                    document.Blocks.Add(currentParagraph);
+                    currentParagraph = null;
+                }
+                if (currentList != null)
+                {
+                    // Reset list state
+                    while (listStack.Count > 0)
+                    {
+                        listStack.Pop();
+                    }
+                    document.Blocks.Add(currentList);
+                    currentList = null;
+                    currentIndentLevel = -1;
+                }
+                if (tableLines != null)
+                {
+                    document.Blocks.Add(BuildMarkdownTable(tableLines));
+                    tableLines = null;
+                }
+            }
             
             for (int i = 0; i < lines.Length; i++)
             {
@@ -57,6 +85,7 @@ namespace LANVANIXViewer.Helpers
                     if (!inCodeBlock)
                     {
                         // Start of code block
+                        FlushOpenBlocks();
                         inCodeBlock = true;
                         codeBlockLines = new List<string>();
                         continue;
@@ -88,27 +117,7 @@ namespace LANVANIXViewer.Helpers
                 {
                     // A blank line ends the open paragraph, list and table, so the next line
                     // starts a new block.
-                    if (currentParagraph != null && currentParagraph.Inlines.Count > 0)
-                    {
-                        document.Blocks.Add(currentParagraph);
-                        currentParagraph = null;
-                    }
-                    if (currentList != null)
-                    {
-                        // Reset list state on empty line
-                        while (listStack.Count > 0)
-                        {
-                            listStack.Pop();
-                        }
-                        document.Blocks.Add(currentList);
-                        currentList = null;
-                        currentIndentLevel = -1;
-                    }
-                    if (tableLines != null)
-                    {
-                        document.Blocks.Add(BuildMarkdownTable(tableLines));
-                        tableLines = null;
-                    }
+                    FlushOpenBlocks();
                     continue;
                 }
 
@@ -119,6 +128,7 @@ namespace LANVANIXViewer.Helpers
                     // non-table line ends it.
                     if (tableLines == null)
                     {
+                        FlushOpenBlocks();
                         tableLines = new List<string>();
                     }
                     tableLines.Add(line);
@@ -139,6 +149,7 @@ namespace LANVANIXViewer.Helpers
                 {
                     // Only a hash followed by a space counts as a heading. "#Title" becomes
                     // paragraph text.
+                    FlushOpenBlocks();
                     var heading = new Paragraph(new Run(line.Substring(2)))
                     {
                         FontSize = 24,
@@ -149,6 +160,7 @@ namespace LANVANIXViewer.Helpers
                 }
                 else if (line.StartsWith("## "))
                 {
+                    FlushOpenBlocks();
                     var heading = new Paragraph(new Run(line.Substring(3)))
                     {
                         FontSize = 20,
@@ -159,6 +171,7 @@ namespace LANVANIXViewer.Helpers
                 }
                 else if (line.StartsWith("### "))
                 {
+                    FlushOpenBlocks();
                     var heading = new Paragraph(new Run(line.Substring(4)))
                     {
                         FontSize = 16,
@@ -172,6 +185,7 @@ namespace LANVANIXViewer.Helpers
                 {
                     // Any line starting with three dashes becomes a top-border rule, including
                     // "----" or "--- text", whose text is dropped.
+                    FlushOpenBlocks();
                     var hr = new Paragraph
                     {
                         BorderBrush = Brushes.Gray,
@@ -192,6 +206,7 @@ namespace LANVANIXViewer.Helpers
                     // Create root list if needed
                     if (currentList == null)
                     {
+                        FlushOpenBlocks();
                         currentList = new List
                         {
                             MarkerStyle = TextMarkerStyle.Disc,
@@ -199,7 +214,8 @@ namespace LANVANIXViewer.Helpers
                             Padding = new Thickness(40, 0, 0, 0)
                         };
                         listStack.Push(currentList);
-                        currentIndentLevel = 0;
+                        // The first item's indent is the root level, however far it is indented.
+                        currentIndentLevel = indentLevel;
                     }
                     
                     // Handle indent level changes

@@ -230,6 +230,8 @@ namespace LANVANIXViewer.Helpers
                 {
                     await webView2s[i].CoreWebView2.CapturePreviewAsync(Microsoft.Web.WebView2.Core.CoreWebView2CapturePreviewImageFormat.Png, stream);
                 }
+
+                await PopUpTost(notificationManager, Settings, filePaths[i]);
             }
         }
 

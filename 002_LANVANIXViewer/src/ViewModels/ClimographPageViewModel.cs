@@ -35,11 +35,12 @@ namespace LANVANIXViewer.ViewModels
             this.PageTitle = "Climograph";
             this.PageDescription = "Charts site-specific climate to support comfort analysis and design considerations across regions.";
 
-            // A change to the day threshold can enable or disable both loading and reloading, so
-            // both commands are re-evaluated.
+            // A change to the day threshold or to full-month coverage can enable or disable
+            // loading or reloading, so both commands are re-evaluated.
             Settings.Weather.Climograph.PropertyChanged += (sender, e) =>
             {
-                if (e.PropertyName == nameof(Settings.Weather.Climograph.FixedDaysThreshold))
+                if (e.PropertyName == nameof(Settings.Weather.Climograph.FixedDaysThreshold)
+                    || e.PropertyName == nameof(Settings.Weather.Climograph.FullMonthCoverage))
                 {
                     LoadFileCommand.NotifyCanExecuteChanged();
                     ReloadChartCommand.NotifyCanExecuteChanged();

@@ -88,6 +88,9 @@ namespace LANVANIXViewer.ViewModels
                         else
                         {
                             notEnoughColumns.Add("Ambient Temperature");
+                            AmbientTempAve = [];
+                            AmbientTempMax = [];
+                            AmbientTempMin = [];
                         }
 
 
@@ -101,6 +104,9 @@ namespace LANVANIXViewer.ViewModels
                         else
                         {
                             notEnoughColumns.Add("Relative Humidity");
+                            RHAve = [];
+                            RHMax = [];
+                            RHMin = [];
                         }
 
                         // AH
@@ -113,6 +119,9 @@ namespace LANVANIXViewer.ViewModels
                         else
                         {
                             notEnoughColumns.Add("Absolute Humidity");
+                            AHAve = [];
+                            AHMax = [];
+                            AHMin = [];
                         }
 
                         // Horizontal solar radiation
@@ -123,15 +132,15 @@ namespace LANVANIXViewer.ViewModels
                         else
                         {
                             notEnoughColumns.Add("Global Solar Radiation on Horizontal Surface");
+                            HorizontalSolarRadiations = [];
                         }
 
                         // if data is empty, throw an exception
                         if (AmbientTempAve is null || AmbientTempAve.Count == 0)
                         {
                             // The date ranges below are taken only from the ambient series.
-                            // Without ambient data AmbientTempAve may still hold a previous file's
-                            // points, or be null on first load, so the check can pass on stale
-                            // data or fail even when other columns loaded.
+                            // Without ambient data AmbientTempAve is emptied above, or null on
+                            // first load, so the load fails even when other columns loaded.
                             throw new InvalidDataException("The data could not be loaded.");
                         }
 
@@ -173,8 +182,8 @@ namespace LANVANIXViewer.ViewModels
                         {
                             // This throws only after the charts, ranges and CurrentFilePath have
                             // been updated, so a file with some columns missing still shows what
-                            // it has and then reports the rest. Series for missing columns keep
-                            // their previous values.
+                            // it has and then reports the rest. Series for missing columns are
+                            // emptied, so none shows the previous file's values.
                             throw new InvalidDataException($"The data does not contain the required columns: {string.Join(", ", notEnoughColumns)}");
                         }
                     });

@@ -321,6 +321,8 @@ namespace LANVANIXViewer.ViewModels
 
 
                 // labels variables
+                // Emptied first, so no label of the previous file survives when no room gives any.
+                Labels.Clear();
                 foreach (Room room in currentCase.Rooms!)
                 {
                     // Labels come from the first room that has any box-plot series, checked in the

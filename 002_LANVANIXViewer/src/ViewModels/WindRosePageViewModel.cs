@@ -60,26 +60,11 @@ namespace LANVANIXViewer.ViewModels
             PageDescription = "Charts annual and monthly wind direction and speed frequency by azimuth.";
             // A threshold above 31 disables the load command, so its CanExecute is re-evaluated
             // when the threshold changes.
-            Settings.Weather.WindRose.PropertyChanged += (sender, e) =>
-            {
-                if (e.PropertyName == nameof(Settings.Weather.WindRose.FixedDaysThreshold))
-                {
-                    LoadFileCommand.NotifyCanExecuteChanged();
-                }
-            };
+            Settings.Weather.WindRose.PropertyChanged += OnWindRoseSettingsChanged;
 
             // Theme is passed to the external tool when the charts are generated, so a theme
             // change regenerates them from the current file.
-            Settings.PropertyChanged += async (sender, e) =>
-            {
-                if (e.PropertyName == nameof(Settings.Theme))
-                {
-                    if ((!String.IsNullOrEmpty(CurrentFilePath)) && LoadFileCommand.CanExecute(CurrentFilePath))
-                    {
-                        await EnqueueLoadFileAsync(CurrentFilePath);
-                    }
-                }
-            };
+            Settings.PropertyChanged += OnSettingsChanged;
             // ★ システムテーマ変更を監視
             Microsoft.Win32.SystemEvents.UserPreferenceChanged += OnSystemThemeChanged;
 
@@ -96,6 +81,25 @@ namespace LANVANIXViewer.ViewModels
                                     </html>";
             AnnualWindRoseUri = new Uri($"data:text/html,{initDocument}");
             MonthlyWindRoseUri = new Uri($"data:text/html,{initDocument}");
+        }
+
+        private void OnWindRoseSettingsChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Settings.Weather.WindRose.FixedDaysThreshold))
+            {
+                LoadFileCommand.NotifyCanExecuteChanged();
+            }
+        }
+
+        private async void OnSettingsChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Settings.Theme))
+            {
+                if ((!String.IsNullOrEmpty(CurrentFilePath)) && LoadFileCommand.CanExecute(CurrentFilePath))
+                {
+                    await EnqueueLoadFileAsync(CurrentFilePath);
+                }
+            }
         }
 
         #region システムテーマ変更時のイベントハンドラ
@@ -308,8 +312,8 @@ namespace LANVANIXViewer.ViewModels
                         MonthyChartLoaded = false;
                         // The destination is already a full path, so Path.Combine returns it
                         // unchanged.
-                        AnnualWindRoseUri = new Uri("file:///" + Path.Combine(workPath, annual_chart_dest));
-                        MonthlyWindRoseUri = new Uri("file:///" + Path.Combine(workPath, monthyl_chart_dest));
+                        AnnualWindRoseUri = new Uri(Path.Combine(workPath, annual_chart_dest));
+                        MonthlyWindRoseUri = new Uri(Path.Combine(workPath, monthyl_chart_dest));
                         CurrentFilePath = filePath;
                     });
                 });
@@ -364,13 +368,15 @@ namespace LANVANIXViewer.ViewModels
         }
         #region IDisposable
         /// <summary>
-        /// SystemEvents is static and holds this handler until it is removed, which keeps the
-        /// instance alive.
+        /// SystemEvents and the settings singleton hold these handlers until they are removed,
+        /// which keeps the instance alive.
         /// </summary>
         public void Dispose()
         {
             // イベントハンドラを解除
             Microsoft.Win32.SystemEvents.UserPreferenceChanged -= OnSystemThemeChanged;
+            Settings.Weather.WindRose.PropertyChanged -= OnWindRoseSettingsChanged;
+            Settings.PropertyChanged -= OnSettingsChanged;
 
             // 必要に応じて他のリソース解放（Semaphore など）
             _processSemaphore?.Dispose();

@@ -36,15 +36,14 @@ namespace LANVANIXViewer.Views
             ViewModel.HeatingLoadDiagram = periodHeatingLoadDiagram;
             ViewModel.CoolingLoadDiagram = periodCoolingLoadDiagram;
 
-            // Unlike the monthly page, there is no Math.Abs here. Every value below 0.001 loses
-            // its label, including any negative value such as -5.
+            // As on the monthly page, only values within 0.001 of zero lose their label.
             double threshold = 0.001;
 
             // The point itself stays drawn. Only its label text is cleared.
             chartControlPeriodHeatingLoad.CustomDrawSeriesPoint += (s, e) =>
             {
                 // Suppress label for floating-point zero-like values
-                if (e.SeriesPoint.Value < threshold)
+                if (Math.Abs(e.SeriesPoint.Value) < threshold)
                 {
                     e.LabelText = string.Empty;
                 }
@@ -53,7 +52,7 @@ namespace LANVANIXViewer.Views
             chartControlPeriodCoolingLoad.CustomDrawSeriesPoint += (s, e) =>
             {
                 // Suppress label for floating-point zero-like values
-                if (e.SeriesPoint.Value < threshold)
+                if (Math.Abs(e.SeriesPoint.Value) < threshold)
                 {
                     e.LabelText = string.Empty;
                 }

@@ -94,8 +94,19 @@ public partial class WindRosePage : Page
             }
             // GetSavePath clears the folder's top-level files before the copy. After this, only
             // the newest dropped file remains, and a same-named file is overwritten.
-            var destPath = Path.Combine(GetSavePath(), fileName);
-            File.Copy(files[0], destPath, true);
+            string destPath;
+            try
+            {
+                destPath = Path.Combine(GetSavePath(), fileName);
+                File.Copy(files[0], destPath, true);
+            }
+            catch (Exception ex)
+            {
+                // A folder, or a file that cannot be read or replaced, is reported instead of
+                // ending the program.
+                DXMessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             ViewModel?.LoadFileCommand.Execute(destPath);
             // Takes focus back from the drop source so the shortcut keeps working.
             Focus();
