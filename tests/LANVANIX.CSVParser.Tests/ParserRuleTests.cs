@@ -99,6 +99,27 @@ public class ParserRuleTests
     }
 
     [Fact]
+    public void FileShorterThanFiveRows_Loads()
+    {
+        var ts = Load("date and time,otm", Rows(Jan1, Hour, 2, (i, _) => $"{i}"));
+
+        Assert.Equal([0.0, 1], ts.DataColumnsDic["otm"].Select(v => v.Value));
+    }
+
+    [Fact]
+    public async Task LoadsRunningAtOnce_EachReadTheirOwnFile()
+    {
+        var paths = Enumerable.Range(0, 6).Select(k => Write("date and time,otm", Rows(Jan1, Hour, 48, (_, _) => $"{k}"))).ToArray();
+
+        for (var round = 0; round < 5; round++)
+        {
+            var loads = await Task.WhenAll(paths.Select(path => Task.Run(() => TimeSeriesDataFactory.Load(path))));
+
+            Assert.Equal([0.0, 1, 2, 3, 4, 5], loads.Select(ts => ts.DataColumnsDic["otm"][0].Value));
+        }
+    }
+
+    [Fact]
     public void BoxPlotData_InterpolatedQuartilesAndOutliers()
     {
         List<double> values = [5, 1, 100, 4, 2, 3];

@@ -13,6 +13,8 @@ namespace LANVANIX.CSVParser.Models;
 
 public static class TimeSeriesDataFactory
 {
+    private static readonly object TempDirLock = new();
+
     /// <summary>
     /// Loads a CSV file and converts it into a <see cref="TimeSeriesData"/> object.
     /// </summary>
@@ -26,31 +28,35 @@ public static class TimeSeriesDataFactory
 
         DataFrame df;
 
-        // Every load first empties this shared temp folder, so two loads running at once can
-        // delete each other's copies.
-        var tempDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-            "LANVANIX UI", "temp");
+        // Every load first empties this shared temp folder, so loads take turns with it until
+        // their copy has been read; otherwise two loads running at once delete each other's copies.
+        string[] csvLines;
+        lock (TempDirLock)
+        {
+            var tempDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                "LANVANIX UI", "temp");
 
-        if (!Directory.Exists(tempDir))
-        {
-            Directory.CreateDirectory(tempDir);
-        }
-        else
-        {
-            foreach (var file in Directory.GetFiles(tempDir))
+            if (!Directory.Exists(tempDir))
             {
-                File.Delete(file);
+                Directory.CreateDirectory(tempDir);
             }
+            else
+            {
+                foreach (var file in Directory.GetFiles(tempDir))
+                {
+                    File.Delete(file);
+                }
+            }
+
+            // copy the original CSV file to the temp directory
+            var fileName = Path.GetFileName(filePath);
+            var tempFilePath = Path.Combine(tempDir, fileName);
+            // The parser reads the copy, not the source file; overwrite is on, so a file of the same
+            // name from an earlier run is replaced.
+            File.Copy(filePath, tempFilePath, true);
+
+            csvLines = File.ReadAllLines(tempFilePath);
         }
-
-        // copy the original CSV file to the temp directory
-        var fileName = Path.GetFileName(filePath);
-        var tempFilePath = Path.Combine(tempDir, fileName);
-        // The parser reads the copy, not the source file; overwrite is on, so a file of the same
-        // name from an earlier run is replaced.
-        File.Copy(filePath, tempFilePath, true);
-
-        var csvLines = File.ReadAllLines(tempFilePath);
 
         // Convert column names to lowercase
         var headers = csvLines[0].Split(',');
@@ -73,7 +79,7 @@ public static class TimeSeriesDataFactory
             df = DataFrame.LoadCsv(stream);
         }
 
-        Console.WriteLine(df.Head(5).ToString());
+        Console.WriteLine(df.Head((int)Math.Min(5, df.Rows.Count)).ToString());
         Console.WriteLine("-----------------------\n\n");
 
         // Unnamed columns must be removed before the conversion to doubles, or their empty cells
