@@ -181,7 +181,7 @@ public static class TimeSeriesDataFactory
 
                     // Parsing uses the current culture, so a decimal comma or point is read
                     // according to the machine's locale.
-                    if (double.TryParse(value?.ToString(), out var doubleValue))
+                    if (double.TryParse(value.ToString(), out var doubleValue))
                     {
                         values.Add(doubleValue);
                     }
@@ -193,10 +193,8 @@ public static class TimeSeriesDataFactory
                     }
                 }
 
-                {
-                    var doubleColumn = new DoubleDataFrameColumn(column.Name, values);
-                    doubleDf.Columns.Add(doubleColumn);
-                }
+                var doubleColumn = new DoubleDataFrameColumn(column.Name, values);
+                doubleDf.Columns.Add(doubleColumn);
             }
         }
 
@@ -244,38 +242,38 @@ public static class TimeSeriesDataFactory
         return dailyAverageValues;
     }
 
-    public static ObservableCollection<DoubleValue> CreateDailyMaxList(DataFrame dataFrame, string v)
+    public static ObservableCollection<DoubleValue> CreateDailyMaxList(DataFrame dataFrame, string columnName)
     {
         var groupedData = dataFrame.Rows
             .GroupBy(row => ((DateTime)row["DateTime"]).Date);
 
-        ObservableCollection<DoubleValue> dailyMaxValues2 = [];
+        ObservableCollection<DoubleValue> dailyMaxValues = [];
 
         foreach (var group in groupedData)
         {
             var date = group.Key;
-            var max = group.Select(row => (double)row[v]).Max();
-            dailyMaxValues2.Add(new DoubleValue(date, max));
+            var max = group.Select(row => (double)row[columnName]).Max();
+            dailyMaxValues.Add(new DoubleValue(date, max));
         }
 
-        return dailyMaxValues2;
+        return dailyMaxValues;
     }
 
-    public static ObservableCollection<DoubleValue> CreateDailyMinList(DataFrame dataFrame, string v)
+    public static ObservableCollection<DoubleValue> CreateDailyMinList(DataFrame dataFrame, string columnName)
     {
         var groupedData = dataFrame.Rows
             .GroupBy(row => ((DateTime)row["DateTime"]).Date);
 
-        ObservableCollection<DoubleValue> dailyMinValues2 = [];
+        ObservableCollection<DoubleValue> dailyMinValues = [];
 
         foreach (var group in groupedData)
         {
             var date = group.Key;
-            var min = group.Select(row => (double)row[v]).Min();
-            dailyMinValues2.Add(new DoubleValue(date, min));
+            var min = group.Select(row => (double)row[columnName]).Min();
+            dailyMinValues.Add(new DoubleValue(date, min));
         }
 
-        return dailyMinValues2;
+        return dailyMinValues;
     }
 
     public static ObservableCollection<DoubleValue> CreateCumulativeSolarRadiationList(DataFrame dataFrame,
@@ -284,24 +282,24 @@ public static class TimeSeriesDataFactory
         // The first time step in hours, measured from the first two rows, is used for every day.
         // For example, a 0.5 h step makes the sum of half-hourly W/m² values into Wh/m². A frame
         // with fewer than two rows throws here.
-        var minutes = ((DateTime)dataFrame["DateTime"][1]! - (DateTime)dataFrame["DateTime"][0]!).TotalHours;
+        var hours = ((DateTime)dataFrame["DateTime"][1]! - (DateTime)dataFrame["DateTime"][0]!).TotalHours;
 
         var groupedData = dataFrame.Rows
             .GroupBy(row => ((DateTime)row["DateTime"]).Date);
 
-        ObservableCollection<DoubleValue> dailyDataValues3 = [];
+        ObservableCollection<DoubleValue> dailyDataValues = [];
 
         foreach (var group in groupedData)
         {
             var date = group.Key;
             var sum = group.Select(row => (double)row[columnName]).Sum();
             // Multiplying the summed rates by the step length turns them into a daily amount.
-            sum *= minutes;
+            sum *= hours;
 
-            dailyDataValues3.Add(new DoubleValue(date, sum));
+            dailyDataValues.Add(new DoubleValue(date, sum));
         }
 
-        return dailyDataValues3;
+        return dailyDataValues;
     }
 
     public static ObservableCollection<BoxPlotData> CreateBoxPlotData(DataFrame dataFrame, string colLabel,
@@ -414,7 +412,7 @@ public static class TimeSeriesDataFactory
             {
                 var roomNo = -1;
                 var name = Regex.Replace(col.Name, "^" + Regex.Escape(prefix), "", RegexOptions.IgnoreCase);
-                var surfaceDict = "";
+                var surfaceName = "";
 
                 // Names of the form "<room>-<surface>" keep the part after the dash as the surface
                 // key, lower-cased. Only the first two parts of the split are used.
@@ -422,7 +420,7 @@ public static class TimeSeriesDataFactory
                 {
                     var tmp = name.Split('-');
                     name = tmp[0];
-                    surfaceDict = tmp[1].ToLower().Trim();
+                    surfaceName = tmp[1].ToLower().Trim();
                 }
 
                 // Whatever is left after the prefix and any surface part must be an integer room
@@ -473,7 +471,7 @@ public static class TimeSeriesDataFactory
                         break;
                     case "Surface Temperature":
                         // Add throws if two columns give the same room and surface key.
-                        room.SurfaceTempDic.Add(surfaceDict, valueCollection);
+                        room.SurfaceTempDic.Add(surfaceName, valueCollection);
                         break;
                 }
             }
@@ -721,13 +719,13 @@ public static class TimeSeriesDataFactory
                 {
                     var date = group.Key.Date;
                     var hour = group.Key.Hour;
-                    var average2 = group.Select(row => (double)row[col.Name]).Average();
+                    var averageValue = group.Select(row => (double)row[col.Name]).Average();
 
                     CellData cell = new()
                     {
                         Date = DateOnly.FromDateTime(date),
                         Hour = new TimeOnly(hour, 0),
-                        Value = average2
+                        Value = averageValue
                     };
                     cells.Add(cell);
                 }
@@ -761,7 +759,7 @@ public static class TimeSeriesDataFactory
 
     public static TimeSeriesCase CreateResultBoxPlotData(DataFrame dataFrame,
         Dictionary<string, string> resultPrefixDic,
-        bool FullMonthCoverage, int FixedDaysThreshold)
+        bool fullMonthCoverage, int fixedDaysThreshold)
     {
         if (dataFrame == null)
         {
@@ -815,7 +813,7 @@ public static class TimeSeriesDataFactory
                 }
 
                 var boxPlotData =
-                    CreateBoxPlotData(dataFrame, col.Name, FullMonthCoverage, FixedDaysThreshold);
+                    CreateBoxPlotData(dataFrame, col.Name, fullMonthCoverage, fixedDaysThreshold);
 
                 // Each column produces its own box-plot series; the room only decides where that
                 // series is stored.
@@ -1057,9 +1055,9 @@ public static class TimeSeriesDataFactory
         var heatColumns = dataFrame.Columns.Where(col
             => col.Name.StartsWith(prefix, StringComparison.OrdinalIgnoreCase));
 
-        var ac_mode = DataFileColumns.ResultPrefixDic["Air Conditioning Operation"];
+        var acModePrefix = DataFileColumns.ResultPrefixDic["Air Conditioning Operation"];
         var acModeColumns = dataFrame.Columns.Where(col
-            => col.Name.StartsWith(ac_mode, StringComparison.OrdinalIgnoreCase));
+            => col.Name.StartsWith(acModePrefix, StringComparison.OrdinalIgnoreCase));
 
         if (heatColumns.Count() == 0)
         {
@@ -1088,7 +1086,7 @@ public static class TimeSeriesDataFactory
             })];
 
         List<int> acModeRoomNoList = [.. acModeColumns.Select(col
-            => col.Name.ToUpper().Replace(ac_mode.ToUpper(), ""))
+            => col.Name.ToUpper().Replace(acModePrefix.ToUpper(), ""))
             .Select(roomNo =>
             {
                 if (!int.TryParse(roomNo, out var number))
@@ -1120,7 +1118,7 @@ public static class TimeSeriesDataFactory
         // Both dictionaries are keyed by room number, so each heat column is paired with the
         // operation column of the same room.
         var heatColumnDict = CreateColumnDictionary(heatColumns, prefix);
-        var acColumnDict = CreateColumnDictionary(acModeColumns, ac_mode);
+        var acColumnDict = CreateColumnDictionary(acModeColumns, acModePrefix);
 
         foreach (var no in heatColumnDict.Keys)
         {
@@ -1145,45 +1143,45 @@ public static class TimeSeriesDataFactory
             {
                 // Only rows whose operation mode equals acMode contribute to the totals.
                 var mode = Convert.ToInt32(acCol[row]);
-                var valueL = (double)heatCol[row]!;
+                var value = (double)heatCol[row]!;
 
                 if (mode != acMode)
                 {
                     continue;
                 }
 
-                if (valueL > 0)
+                if (value > 0)
                 {
                     switch (prefix)
                     {
                         // These prefix names are compared case-sensitively, so a prefix given in
                         // another case adds nothing.
                         case "vhl-r":
-                            room.HeatLoad.VentilationPositiveLoad += valueL;
+                            room.HeatLoad.VentilationPositiveLoad += value;
                             break;
                         case "thl-r":
-                            room.HeatLoad.HeatTransPositiveLoad += valueL;
+                            room.HeatLoad.HeatTransPositiveLoad += value;
                             break;
                         case "shg-r":
-                            room.HeatLoad.SolarLoad += valueL;
+                            room.HeatLoad.SolarLoad += value;
                             break;
                     }
                 }
-                else if (valueL < 0)
+                else if (value < 0)
                 {
                     switch (prefix)
                     {
                         case "vhl-r":
-                            room.HeatLoad.VentilationNegativeLoad += valueL;
+                            room.HeatLoad.VentilationNegativeLoad += value;
                             break;
                         case "thl-r":
-                            room.HeatLoad.HeatTransNegativeLoad += valueL;
+                            room.HeatLoad.HeatTransNegativeLoad += value;
                             break;
                         case "shg-r":
                             // Solar gain is expected never to be negative; a negative value aborts
                             // the whole calculation.
                             throw new InvalidDataException($"The Solar Load is negative. " +
-                                                           $"Room No. : {room.No}, Value : {valueL}");
+                                                           $"Room No. : {room.No}, Value : {value}");
                     }
                 }
             }
@@ -1382,7 +1380,7 @@ public static class TimeSeriesDataFactory
             };
             foreach (int roomNo in checkedRoomNoList)
             {
-                Room? room = loadData.Rooms.FirstOrDefault((Room r) => r.No == roomNo);
+                Room? room = loadData.Rooms.FirstOrDefault(r => r.No == roomNo);
                 if (room != null)
                 {
                     MonthlyLoad roomLoad = room.MonthlyLoads[i];
@@ -1407,7 +1405,7 @@ public static class TimeSeriesDataFactory
         HeatLoad ret = new HeatLoad();
         foreach (int roomNo in checkedRoomNoList)
         {
-            Room? room = periodicLoad.Rooms.FirstOrDefault((Room r) => r.No == roomNo);
+            Room? room = periodicLoad.Rooms.FirstOrDefault(r => r.No == roomNo);
             if (room != null)
             {
                 ret.HeatingSensibleLoad += room.HeatLoad.HeatingSensibleLoad;
