@@ -23,35 +23,35 @@ namespace LANVANIXViewer.Helpers
         {
             // A node with no children counts as unchecked rather than indeterminate.
             if (roomNode.Children == null || roomNode.Children.Count == 0) return false;
-            // flag1 stays true only while every child is checked, and flag2 only while every child
-            // is unchecked.
-            bool flag1 = true;
-            bool flag2 = true;
+            // allChecked stays true only while every child is checked, and allUnchecked only while
+            // every child is unchecked.
+            bool allChecked = true;
+            bool allUnchecked = true;
             foreach (RoomTreeNode child in roomNode.Children)
             {
                 if (child.IsChecked == true)
                 {
-                    flag2 = false;
+                    allUnchecked = false;
                 }
                 else if (child.IsChecked == false)
                 {
-                    flag1 = false;
+                    allChecked = false;
                 }
                 else
                 {
                     // An indeterminate child makes the parent indeterminate, so both flags are
                     // cleared.
-                    flag2 = false;
-                    flag1 = false;
+                    allUnchecked = false;
+                    allChecked = false;
                 }
                 // Once both flags are false the result can only be null, so the rest of the
                 // children are skipped.
-                if (!flag2 && !flag1) return null;
+                if (!allUnchecked && !allChecked) return null;
             }
             // Example: children {true, true} give true, {false, false} give false, and {true,
             // false} give null.
-            if (flag1) return true;
-            if (flag2) return false;
+            if (allChecked) return true;
+            if (allUnchecked) return false;
             return null;
         }
 
@@ -59,13 +59,13 @@ namespace LANVANIXViewer.Helpers
         /// Adds a box-plot series to the diagram and a matching child node under roomNode so it can
         /// be toggled. If roomNode or values is null, nothing is added.
         /// </summary>
-        public static void AddBoxPlotSeries(RoomTreeNode roomNode, ObservableCollection<BoxPlotData> values, XYDiagram2D diagram, Axis2D axisy, string titile, bool showSeries, string tooltipPattern, SolidColorBrush solidColorBrush = null)
+        public static void AddBoxPlotSeries(RoomTreeNode roomNode, ObservableCollection<BoxPlotData> values, XYDiagram2D diagram, Axis2D axisy, string title, bool showSeries, string tooltipPattern, SolidColorBrush solidColorBrush = null)
         {
             // Black is the default brush when the caller passes none.
             solidColorBrush ??= new SolidColorBrush(Colors.Black);
             if (roomNode == null || values == null) return;
             // The legend shows "room - title". The tree node shows only the title.
-            string displayName = roomNode.Name + " - " + titile;
+            string displayName = roomNode.Name + " - " + title;
 
             BoxPlotSeries2D series = new()
             {
@@ -93,9 +93,9 @@ namespace LANVANIXViewer.Helpers
 
             // The child node keeps a reference to its series and starts with the same visibility,
             // so the tree and the chart begin in agreement.
-            RoomTreeNode childNode = RoomTreeNode.Create2(titile, showSeries);
+            RoomTreeNode childNode = RoomTreeNode.CreateWithCheckState(title, showSeries);
             childNode.Series = series;
-            childNode.Name = titile;
+            childNode.Name = title;
             roomNode.Children.Add(childNode);
         }
 
@@ -103,13 +103,13 @@ namespace LANVANIXViewer.Helpers
         /// Adds a solid line series of time/value points, plus its tree node. Null roomNode or
         /// values adds nothing.
         /// </summary>
-        public static void AddSeries(RoomTreeNode roomNode, ObservableCollection<DoubleValue> values, XYDiagram2D diagram, Axis2D axisy, string titile, 
+        public static void AddSeries(RoomTreeNode roomNode, ObservableCollection<DoubleValue> values, XYDiagram2D diagram, Axis2D axisy, string title, 
             bool showSeries, string tooltipPattern, SolidColorBrush solidColorBrush = null)
         {
             solidColorBrush ??= new SolidColorBrush(Colors.Black);
             if (roomNode == null || values == null) return;
 
-            string displayName = roomNode.Name + " - " + titile;
+            string displayName = roomNode.Name + " - " + title;
 
             LineSeries2D series = new()
             {
@@ -124,15 +124,15 @@ namespace LANVANIXViewer.Helpers
             };
             diagram.Series.Add(series);
 
-            RoomTreeNode childNode = RoomTreeNode.Create2(titile, showSeries);
+            RoomTreeNode childNode = RoomTreeNode.CreateWithCheckState(title, showSeries);
             childNode.Series = series;
-            childNode.Name = titile;
+            childNode.Name = title;
             roomNode.Children.Add(childNode);
         }
         /// <summary>
         /// Same as AddSeries, except the line is drawn dotted at thickness 2.
         /// </summary>
-        public static void AddSeriesEx(RoomTreeNode roomNode, ObservableCollection<DoubleValue> values, XYDiagram2D diagram, Axis2D axisy, string titile, 
+        public static void AddSeriesEx(RoomTreeNode roomNode, ObservableCollection<DoubleValue> values, XYDiagram2D diagram, Axis2D axisy, string title, 
             bool showSeries, string tooltipPattern, SolidColorBrush solidColorBrush = null)
         {
             solidColorBrush ??= new SolidColorBrush(Colors.Black);
@@ -143,7 +143,7 @@ namespace LANVANIXViewer.Helpers
             };
             if (roomNode == null || values == null) return;
 
-            string displayName = roomNode.Name + " - " + titile;
+            string displayName = roomNode.Name + " - " + title;
             
             LineSeries2D series = new ()
             {
@@ -159,9 +159,9 @@ namespace LANVANIXViewer.Helpers
             };
             diagram.Series.Add(series);
 
-            RoomTreeNode childNode = RoomTreeNode.Create2(titile, showSeries);
+            RoomTreeNode childNode = RoomTreeNode.CreateWithCheckState(title, showSeries);
             childNode.Series = series;
-            childNode.Name = titile;
+            childNode.Name = title;
             roomNode.Children.Add(childNode);
         }
 
@@ -231,7 +231,7 @@ namespace LANVANIXViewer.Helpers
                     await webView2s[i].CoreWebView2.CapturePreviewAsync(Microsoft.Web.WebView2.Core.CoreWebView2CapturePreviewImageFormat.Png, stream);
                 }
 
-                await PopUpTost(notificationManager, Settings, filePaths[i]);
+                await PopUpToast(notificationManager, Settings, filePaths[i]);
             }
         }
 
@@ -261,7 +261,7 @@ namespace LANVANIXViewer.Helpers
                 await webView2.CoreWebView2.CapturePreviewAsync(Microsoft.Web.WebView2.Core.CoreWebView2CapturePreviewImageFormat.Png, stream);
             }
 
-            await PopUpTost(notificationManager, Settings, filePath);
+            await PopUpToast(notificationManager, Settings, filePath);
         }
 
         public static async Task CaptureChartAndNotifyAsync(object chart, NotificationManager notificationManager, string subtitle = null)
@@ -309,10 +309,10 @@ namespace LANVANIXViewer.Helpers
             else
                 throw new ArgumentException("This chart type is not supported. Exporting image data failed.");
 
-            await PopUpTost(notificationManager, Settings, filePath);
+            await PopUpToast(notificationManager, Settings, filePath);
         }
 
-        private static async Task PopUpTost(NotificationManager notificationManager, LANVANIXViewer.Settings.Settings Settings, string filePath)
+        private static async Task PopUpToast(NotificationManager notificationManager, LANVANIXViewer.Settings.Settings Settings, string filePath)
         {
             var content = new NotificationContent
             {

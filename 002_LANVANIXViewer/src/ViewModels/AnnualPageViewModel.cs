@@ -72,8 +72,8 @@ public partial class AnnualPageViewModel : BasePageViewModel
 								 // Dates and time step are taken as nullable; a missing value
 								 // throws when .Value is read below, which is caught and shown as
 								 // an error.
-								 var StartDate = tsData.StartDate!;
-								 var EndDate = tsData.EndDate!;
+								 var startDate = tsData.StartDate!;
+								 var endDate = tsData.EndDate!;
 								 var timeStep = tsData.TimeStep;
 								 Application.Current.Dispatcher.Invoke(() =>
 								 {
@@ -89,27 +89,27 @@ public partial class AnnualPageViewModel : BasePageViewModel
 									 UpdateObservableCollection(tsData.DataColumnsDic, dataColumnsDic["Ambient"], ref ambientTemperatures);
 									 AmbientTemperatures = ambientTemperatures;
 
-									 ObservableCollection<DoubleValue> relativeHumidity = _rH;
+									 ObservableCollection<DoubleValue> relativeHumidity = RH;
 									 UpdateObservableCollection(tsData.DataColumnsDic, dataColumnsDic["Relative Humidity"], ref relativeHumidity);
 									 RH = relativeHumidity;
 
-									 ObservableCollection<DoubleValue> absoluteHumidity = _aH;
+									 ObservableCollection<DoubleValue> absoluteHumidity = AH;
 									 UpdateObservableCollection(tsData.DataColumnsDic, dataColumnsDic["Absolute Humidity"], ref absoluteHumidity);
 									 AH = absoluteHumidity;
 
-									 ObservableCollection<DoubleValue> horizontalSolarRadiations = _horizontalSolarRadiations;
+									 ObservableCollection<DoubleValue> horizontalSolarRadiations = HorizontalSolarRadiations;
 									 UpdateObservableCollection(tsData.DataColumnsDic, dataColumnsDic["Global Solar Radiation on Horizontal Surface"], ref horizontalSolarRadiations);
 									 HorizontalSolarRadiations = horizontalSolarRadiations;
 
-									 ObservableCollection<DoubleValue> atmosphericRadiations = _atmosphericRadiations;
+									 ObservableCollection<DoubleValue> atmosphericRadiations = AtmosphericRadiations;
 									 UpdateObservableCollection(tsData.DataColumnsDic, dataColumnsDic["Atmospheric Radiation"], ref atmosphericRadiations);
 									 AtmosphericRadiations = atmosphericRadiations;
 
-									 ObservableCollection<DoubleValue> windSpeed = _windSpeed;
+									 ObservableCollection<DoubleValue> windSpeed = WindSpeed;
 									 UpdateObservableCollection(tsData.DataColumnsDic, dataColumnsDic["Wind Speed"], ref windSpeed);
 									 WindSpeed = windSpeed;
 
-									 ObservableCollection<DoubleValue> windDirection = _windDir;
+									 ObservableCollection<DoubleValue> windDirection = WindDir;
 									 UpdateObservableCollection(tsData.DataColumnsDic, dataColumnsDic["Wind Direction"], ref windDirection);
 									 WindDir = windDirection;
 
@@ -139,14 +139,14 @@ public partial class AnnualPageViewModel : BasePageViewModel
 									 // Whole range, its limits and the visible range are all reset
 									 // to the file's full span, so a range from a previous file
 									 // never exceeds the new data.
-									 this.Settings.Weather.Annual.WholeRangeStart = StartDate.Value;
+									 this.Settings.Weather.Annual.WholeRangeStart = startDate.Value;
 
-									 this.Settings.Weather.Annual.WholeRangeEnd = EndDate.Value;
-									 this.Settings.Weather.Annual.WholeRangeStartLimit = StartDate.Value;
-									 this.Settings.Weather.Annual.WholeRangeEndLimit = EndDate.Value;
-									 this.Settings.Weather.Annual.VisualRangeStart = StartDate.Value;
+									 this.Settings.Weather.Annual.WholeRangeEnd = endDate.Value;
+									 this.Settings.Weather.Annual.WholeRangeStartLimit = startDate.Value;
+									 this.Settings.Weather.Annual.WholeRangeEndLimit = endDate.Value;
+									 this.Settings.Weather.Annual.VisualRangeStart = startDate.Value;
 
-									 this.Settings.Weather.Annual.VisualRangeEnd = EndDate.Value;
+									 this.Settings.Weather.Annual.VisualRangeEnd = endDate.Value;
 
 									 // Recorded last, only after every step above has succeeded.
 									 this.CurrentFilePath = filePath;

@@ -338,7 +338,7 @@ namespace LANVANIXViewer.ViewModels
                     }
 
                     // Create a room node with no initial check state.
-                    RoomTreeNode node = RoomTreeNode.Create2($"Room {room.No}", null, null);
+                    RoomTreeNode node = RoomTreeNode.CreateWithCheckState($"Room {room.No}", null, null);
 
                     // Heating Sensible Load: DevExpress pallete does not have Red, that's why did not use [i]. 
                     if (room.HeatingSensibleLoad != null && room.HeatingSensibleLoad.Count > 0)
@@ -396,7 +396,7 @@ namespace LANVANIXViewer.ViewModels
                 }
 
                 // Build a node for the total building load.
-                RoomTreeNode buildingNode = RoomTreeNode.Create2("Building Total Load", null, null);
+                RoomTreeNode buildingNode = RoomTreeNode.CreateWithCheckState("Building Total Load", null, null);
 
                 // Building Total Heating Sensible
                 SolidColorBrush? buildingColorBrush = palette[j % palette.Count].ToSolidColorBrush();

@@ -170,9 +170,9 @@ namespace LANVANIXViewer.ViewModels
 					//PMV range
 					if (heatMapDataListDic.TryGetValue("PMV", out var pmvDic))
 					{
-						foreach (var kvPair in pmvDic.Keys.ToList())
+						foreach (var columnName in pmvDic.Keys.ToList())
 						{
-							foreach (var cellData in pmvDic[kvPair])
+							foreach (var cellData in pmvDic[columnName])
 							{
 								// PMV is clamped to the -3..+3 scale. The cells are changed in
 								// place, so the charts later bound to these collections show the
@@ -192,9 +192,9 @@ namespace LANVANIXViewer.ViewModels
 					//Relative Humidity range
 					if (heatMapDataListDic.TryGetValue("Relative Humidity", out var rhDic))
 					{
-						foreach (var kvPair in rhDic.Keys.ToList())
+						foreach (var columnName in rhDic.Keys.ToList())
 						{
-							foreach (var cellData in rhDic[kvPair])
+							foreach (var cellData in rhDic[columnName])
 							{
 								// Relative humidity is capped at 100; values below that are left
 								// as they are.

@@ -25,8 +25,8 @@ namespace LANVANIXViewer.ViewModels
         /// These brushes are static and shared by every series of the same load kind, so colours
         /// match across files.
         /// </summary>
-        private static readonly SolidColorBrush HeatTransmissionPositiveLoad = new(Color.FromArgb(255, 196, 64, 44));
-        private static readonly SolidColorBrush HeatTransmissionNegativeLoad = new(Color.FromArgb(255, 130, 172, 206));
+        private static readonly SolidColorBrush HeatTransmissionPositiveLoadBrush = new(Color.FromArgb(255, 196, 64, 44));
+        private static readonly SolidColorBrush HeatTransmissionNegativeLoadBrush = new(Color.FromArgb(255, 130, 172, 206));
         private static readonly SolidColorBrush VentilationPositiveLoadBrush = new(Color.FromArgb(255, 226, 117, 74));
         private static readonly SolidColorBrush VentilationNegativeLoadBrush = new(Color.FromArgb(255, 181, 216, 232));
         private static readonly SolidColorBrush SolarLoadBrush = new(Color.FromArgb(255, 249, 224, 152));
@@ -315,7 +315,7 @@ namespace LANVANIXViewer.ViewModels
             AddSeries(
                 diagram,
                 stackGroup + " - Heat Transmission(+)",
-                HeatTransmissionPositiveLoad,
+                HeatTransmissionPositiveLoadBrush,
                 stackGroup,
                 toolTipPointPattern,
                 totalLoads,
@@ -342,7 +342,7 @@ namespace LANVANIXViewer.ViewModels
             AddSeries(
                 diagram,
                 stackGroup + " - Heat Transmission(-)",
-                HeatTransmissionNegativeLoad,
+                HeatTransmissionNegativeLoadBrush,
                 stackGroup,
                 toolTipPointPattern,
                 totalLoads,

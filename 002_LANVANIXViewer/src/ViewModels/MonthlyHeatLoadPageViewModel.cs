@@ -201,12 +201,12 @@ namespace LANVANIXViewer.ViewModels
                     .ToList() ?? new List<int>();
 
                 // Re-add series for each load case with current selected room numbers
-                foreach (var temp in loadCases)
+                foreach (var loadCase in loadCases)
                 {
-                    var monthlyTotalLoads = TimeSeriesDataFactory.CalcMonthlyTotalLoads(temp, selectedRoomNumbers);
+                    var monthlyTotalLoads = TimeSeriesDataFactory.CalcMonthlyTotalLoads(loadCase, selectedRoomNumbers);
                     // A load case with no name still needs a non-null stack group, because the
                     // name is used for the series name and for stacking.
-                    var stackGroup = temp.StackGroupName ?? "NO STACK GROUP NAME";
+                    var stackGroup = loadCase.StackGroupName ?? "NO STACK GROUP NAME";
                     UpdateMonthlyChartSeries(monthlyTotalLoads, stackGroup);
                     UpdateAnnualChartSeries(monthlyTotalLoads, stackGroup);
                 }
@@ -488,8 +488,8 @@ namespace LANVANIXViewer.ViewModels
                 var notContainRooms = new List<RoomItem>();
                 foreach (var roomItem in RoomItems)
                 {
-                    var roomNumber = items.FirstOrDefault(x => x.No == roomItem.No);
-                    if (roomNumber == null)
+                    var foundRoom = items.FirstOrDefault(x => x.No == roomItem.No);
+                    if (foundRoom == null)
                     {
                         notContainRooms.Add(roomItem);
                     }
@@ -542,14 +542,14 @@ namespace LANVANIXViewer.ViewModels
                 try
                 {
                     // Reload data from file
-                    foreach (var data in loadCases)
+                    foreach (var loadCase in loadCases)
                     {
                         // Create data for monthly chart
-                        var currentCase = TimeSeriesDataFactory.CreateMonthlyHeatLoadData(data.TimeSeriesData.DataFrame, resultPrefixDic, Settings.Result.MonthlyHeatLoad.FullMonthCoverage, Settings.Result.MonthlyHeatLoad.FixedDaysThreshold);
+                        var currentCase = TimeSeriesDataFactory.CreateMonthlyHeatLoadData(loadCase.TimeSeriesData.DataFrame, resultPrefixDic, Settings.Result.MonthlyHeatLoad.FullMonthCoverage, Settings.Result.MonthlyHeatLoad.FixedDaysThreshold);
 
                         // Add chart
-                        currentCase.StackGroupName = data.StackGroupName;
-                        data.Rooms = currentCase.Rooms;
+                        currentCase.StackGroupName = loadCase.StackGroupName;
+                        loadCase.Rooms = currentCase.Rooms;
                         AddChart(currentCase);
                     }
                 }
@@ -593,7 +593,7 @@ namespace LANVANIXViewer.ViewModels
             string labelFormat = GetFormatForLabel();
             string decimalFormat = GetLocaleAwareFormat(Settings.Result.MonthlyHeatLoad.TooltipDecimalFormat);
             
-            var monthlySensibleHeatingSeries = new BarSideBySideStackedSeries2D
+            var series = new BarSideBySideStackedSeries2D
             {
                 Brush = brush,
                 BarWidth = 0.5,
@@ -611,7 +611,7 @@ namespace LANVANIXViewer.ViewModels
             };
             
             // Bind label visibility to ShowValueLabels setting
-            monthlySensibleHeatingSeries.SetBinding(Series.LabelsVisibilityProperty,
+            series.SetBinding(Series.LabelsVisibilityProperty,
                 new System.Windows.Data.Binding(nameof(Settings.Result.MonthlyHeatLoad.ShowValueLabels))
                 {
                     Source = Settings.Result.MonthlyHeatLoad,
@@ -624,23 +624,23 @@ namespace LANVANIXViewer.ViewModels
             {
                 var rawValue = valueSelector(monthlyTotalLoads.First());
                 var convertedValue = isHeating ? ConvertHeatingLoad(rawValue) : ConvertCoolingLoad(rawValue);
-                monthlySensibleHeatingSeries.Points.Add(new SeriesPoint(stackGroup, convertedValue));
+                series.Points.Add(new SeriesPoint(stackGroup, convertedValue));
             }
             else
             {
-                foreach (var cooling in monthlyTotalLoads)
+                foreach (var monthlyLoad in monthlyTotalLoads)
                 {
                     // Month names come from the invariant culture, e.g. 1 becomes "Jan", so the
                     // axis labels are the same on every machine. The month must be 1 to 13, or
                     // this call throws.
-                    var month = System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat.GetAbbreviatedMonthName(cooling.Month);
-                    var rawValue = valueSelector(cooling);
+                    var month = System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat.GetAbbreviatedMonthName(monthlyLoad.Month);
+                    var rawValue = valueSelector(monthlyLoad);
                     var convertedValue = isHeating ? ConvertHeatingLoad(rawValue) : ConvertCoolingLoad(rawValue);
-                    monthlySensibleHeatingSeries.Points.Add(new SeriesPoint(month, convertedValue));
+                    series.Points.Add(new SeriesPoint(month, convertedValue));
                 }
             }
 
-            diagram.Series.Add(monthlySensibleHeatingSeries);
+            diagram.Series.Add(series);
         }
         
         /// <summary>
@@ -758,10 +758,10 @@ namespace LANVANIXViewer.ViewModels
 
             // Redraw Chart
             var selectedRoomNumbers = RoomItems.Where(x => x.IsChecked).Select(x => x.No).ToList();
-            foreach (var temp in loadCases)
+            foreach (var loadCase in loadCases)
             {
-                var monthlyTotalLoads = TimeSeriesDataFactory.CalcMonthlyTotalLoads(temp, selectedRoomNumbers);
-                var stackGroup = temp.StackGroupName ?? "NO STACK GROUP NAME";
+                var monthlyTotalLoads = TimeSeriesDataFactory.CalcMonthlyTotalLoads(loadCase, selectedRoomNumbers);
+                var stackGroup = loadCase.StackGroupName ?? "NO STACK GROUP NAME";
                 // Update monthly chart
                 UpdateMonthlyChartSeries(monthlyTotalLoads, stackGroup);
 

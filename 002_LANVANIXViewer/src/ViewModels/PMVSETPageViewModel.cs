@@ -208,8 +208,8 @@ public partial class PMVSETPageViewModel : BasePageViewModel {
             // still in the diagram.
             PMVSETDiagram.Series.Clear();
             Nodes.Clear();
-            string pmv_template = "{S}\t {V: #0.0} ";
-            string set_template = "{S}\t {V: #0.0} C";
+            string pmvTemplate = "{S}\t {V: #0.0} ";
+            string setTemplate = "{S}\t {V: #0.0} C";
 
             // DevExpress の XYDiagram2D は、直交座標系 (X、Y) に基づくチャート描画に使用されます。
             int paletteIndex = 0;
@@ -222,32 +222,32 @@ public partial class PMVSETPageViewModel : BasePageViewModel {
                     visible = true;
                 }
 
-                var roomNodes = RoomTreeNode.Create2($"Room {room.No}", null);
+                var roomNode = RoomTreeNode.CreateWithCheckState($"Room {room.No}", null);
 
                 if (room.PMV != null && room.PMV.Count > 0) {
                     // One palette index is shared across all series and wraps with modulo, e.g.
                     // with 8 colours the ninth series reuses the first colour.
                     SolidColorBrush brush = palette[paletteIndex % palette.Count].ToSolidColorBrush();
 
-                    Utility.AddSeries(roomNodes, room.PMV, PMVSETDiagram, AxisyPMV, "PMV", visible, pmv_template, brush);
+                    Utility.AddSeries(roomNode, room.PMV, PMVSETDiagram, AxisyPMV, "PMV", visible, pmvTemplate, brush);
                     paletteIndex++;
                 }
                 if (room.SET != null && room.SET.Count > 0) {
                     SolidColorBrush brush = palette[paletteIndex % palette.Count].ToSolidColorBrush();
-                    Utility.AddSeries(roomNodes, room.SET, PMVSETDiagram, AxisySET, "SET*", visible, set_template,
+                    Utility.AddSeries(roomNode, room.SET, PMVSETDiagram, AxisySET, "SET*", visible, setTemplate,
                         brush);
                     paletteIndex++;
 
                 }
 
                 // 子が存在した場合のみ追加する
-                if (roomNodes.Children.Count != 0) {
+                if (roomNode.Children.Count != 0) {
                     // The room's check state is taken from its children, so only the first room
                     // starts checked.
-                    var roomState = Utility.GetChildrenCheckState(roomNodes);
-                    roomNodes.IsChecked = roomState;
+                    var roomState = Utility.GetChildrenCheckState(roomNode);
+                    roomNode.IsChecked = roomState;
 
-                    Nodes.Add(roomNodes);
+                    Nodes.Add(roomNode);
                 }
 
             }

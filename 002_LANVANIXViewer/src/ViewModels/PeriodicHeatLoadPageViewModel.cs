@@ -381,13 +381,11 @@ public partial class PeriodicHeatLoadPageViewModel : BasePageViewModel
         {
             Brush = brush,
             BarWidth = 0.5,
-            DisplayName = $"{displayName}",
+            DisplayName = displayName,
             StackedGroup = stackGroup,
             ToolTipEnabled = false,
             ToolTipPointPattern = toolTipPointPattern,
-            Model = new BorderlessSimpleBar2DModel()
-            {
-            },
+            Model = new BorderlessSimpleBar2DModel(),
             Label = new SeriesLabel()
             {
                 TextPattern = "{V:0.000}",
@@ -442,25 +440,23 @@ public partial class PeriodicHeatLoadPageViewModel : BasePageViewModel
             string toolTipPointPattern = "{}{A}, {G}, {S} :{V}";
             // Only the period total is charted, so the list always holds one item and AddSeries
             // takes its single-point branch.
-            List<HeatLoad> monthlyTotalLoads = new List<HeatLoad>();
-            {
-                // Add the total load of the periodic load
-                monthlyTotalLoads.Add(periodLoad.TotalHeatLoad);
-            }
+            List<HeatLoad> totalLoads = new List<HeatLoad>();
+            // Add the total load of the periodic load
+            totalLoads.Add(periodLoad.TotalHeatLoad);
 
-            AddLoadSeries(diagram, stackGroup, toolTipPointPattern, monthlyTotalLoads);
+            AddLoadSeries(diagram, stackGroup, toolTipPointPattern, totalLoads);
         });
     }
 
-    private void AddLoadSeries(XYDiagram2D diagram, string stackGroup, string toolTipPointPattern, IEnumerable<HeatLoad> monthlyTotalLoads)
+    private void AddLoadSeries(XYDiagram2D diagram, string stackGroup, string toolTipPointPattern, IEnumerable<HeatLoad> totalLoads)
     {
         // Every diagram gets all four components for each file. The heating period chart therefore
         // also shows its cooling loads, and the reverse is true as well. All four share the stack
         // group, so they stack on the file's bar in the order they are added here.
-        AddSeries(diagram, $"{stackGroup} - Heating Sensible Load", HeatingSensibleLoadBrush, stackGroup, toolTipPointPattern, monthlyTotalLoads, load => load.HeatingSensibleLoad);
-        AddSeries(diagram, $"{stackGroup} - Heating Latent Load", HeatingLatentLoadBrush, stackGroup, toolTipPointPattern, monthlyTotalLoads, load => load.HeatingLatentLoad);
-        AddSeries(diagram, $"{stackGroup} - Cooling Sensible Load", CoolingSensibleLoadBrush, stackGroup, toolTipPointPattern, monthlyTotalLoads, load => load.CoolingSensibleLoad);
-        AddSeries(diagram, $"{stackGroup} - Cooling Latent Load", CoolingLatentLoadBrush, stackGroup, toolTipPointPattern, monthlyTotalLoads, load => load.CoolingLatentLoad);
+        AddSeries(diagram, $"{stackGroup} - Heating Sensible Load", HeatingSensibleLoadBrush, stackGroup, toolTipPointPattern, totalLoads, load => load.HeatingSensibleLoad);
+        AddSeries(diagram, $"{stackGroup} - Heating Latent Load", HeatingLatentLoadBrush, stackGroup, toolTipPointPattern, totalLoads, load => load.HeatingLatentLoad);
+        AddSeries(diagram, $"{stackGroup} - Cooling Sensible Load", CoolingSensibleLoadBrush, stackGroup, toolTipPointPattern, totalLoads, load => load.CoolingSensibleLoad);
+        AddSeries(diagram, $"{stackGroup} - Cooling Latent Load", CoolingLatentLoadBrush, stackGroup, toolTipPointPattern, totalLoads, load => load.CoolingLatentLoad);
     }
 
     [RelayCommand]

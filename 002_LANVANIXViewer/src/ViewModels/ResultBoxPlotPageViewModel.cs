@@ -274,10 +274,10 @@ namespace LANVANIXViewer.ViewModels
                     CurrentFilePath = filePath;
 
                 }
-                catch (ArgumentNullException ann)
+                catch (ArgumentNullException ex)
                 {
-                    string msgerr = "No LANVANIX calculation results were found in the file." + "\r" + ann.ToString();
-                    MessageBoxService?.Show(msgerr, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    string message = "No LANVANIX calculation results were found in the file." + "\r" + ex.ToString();
+                    MessageBoxService?.Show(message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 catch (Exception ex)
                 {
@@ -425,14 +425,14 @@ namespace LANVANIXViewer.ViewModels
                     // One tree node per room holds that room's series across all four charts.
                     // Checking or unchecking the room toggles them together through
                     // OnCheckStateChanged.
-                    RoomTreeNode roomNode = RoomTreeNode.Create2($"Room {room.No}", null, null);
-                    bool Visible = false;
+                    RoomTreeNode roomNode = RoomTreeNode.CreateWithCheckState($"Room {room.No}", null, null);
+                    bool visible = false;
                     // Only the first room starts visible, which keeps the charts readable when a
                     // file holds many rooms. Reference equality is used, so a room object
                     // appearing twice would also show.
                     if (room == currentCase.Rooms!.First())
                     {
-                        Visible = true;
+                        visible = true;
                     }
 
 
@@ -441,7 +441,7 @@ namespace LANVANIXViewer.ViewModels
                     {
                         // Add Temperature box plot
                         System.Windows.Media.SolidColorBrush c = chartColorMapTemp[cTemp % chartColorMapTemp.Count].ToSolidColorBrush();
-                        LANVANIXViewer.Helpers.Utility.AddBoxPlotSeries(roomNode, room.BoxPlot.Temperature, DiagramTemperature!, AxisyTemperature!, $"Temp.", Visible, tempTooltip, c);
+                        LANVANIXViewer.Helpers.Utility.AddBoxPlotSeries(roomNode, room.BoxPlot.Temperature, DiagramTemperature!, AxisyTemperature!, "Temp.", visible, tempTooltip, c);
                         cTemp++;
                     }
 
@@ -450,7 +450,7 @@ namespace LANVANIXViewer.ViewModels
                     {
                         // Add Humidity box plot
                         System.Windows.Media.SolidColorBrush c = chartColorMapHumd[cHumd % chartColorMapHumd.Count].ToSolidColorBrush();
-                        LANVANIXViewer.Helpers.Utility.AddBoxPlotSeries(roomNode, room.BoxPlot.RelHumidity, DiagramRelHumidity!, AxisyRelHumidity!, $"RH", Visible, humdTooltip, c);
+                        LANVANIXViewer.Helpers.Utility.AddBoxPlotSeries(roomNode, room.BoxPlot.RelHumidity, DiagramRelHumidity!, AxisyRelHumidity!, "RH", visible, humdTooltip, c);
                         cHumd++;
                     }
                     // Absolute Humidity BoxPlot
@@ -458,7 +458,7 @@ namespace LANVANIXViewer.ViewModels
                     {
                         // Add Absolute Humidity box plot
                         System.Windows.Media.SolidColorBrush c = chartColorMapAbsH[cAbsH % chartColorMapAbsH.Count].ToSolidColorBrush();
-                        LANVANIXViewer.Helpers.Utility.AddBoxPlotSeries(roomNode, room.BoxPlot.AbsHumidity, DiagramAbsHumidity!, AxisyAbsHumidity!, $"AH", Visible, absHTooltip, c);
+                        LANVANIXViewer.Helpers.Utility.AddBoxPlotSeries(roomNode, room.BoxPlot.AbsHumidity, DiagramAbsHumidity!, AxisyAbsHumidity!, "AH", visible, absHTooltip, c);
                         cAbsH++;
                     }
                     // Surface temperature BoxPlot
@@ -472,14 +472,14 @@ namespace LANVANIXViewer.ViewModels
                             // Surface series reuse the temperature tooltip, since the values are
                             // temperatures in C. Each surface gets its own series and colour,
                             // named by its dictionary key.
-                            LANVANIXViewer.Helpers.Utility.AddBoxPlotSeries(roomNode, boxplot, DiagramSurfTemp!, AxisySurfTemp!, $"Surf {name}", Visible, tempTooltip, c);
+                            LANVANIXViewer.Helpers.Utility.AddBoxPlotSeries(roomNode, boxplot, DiagramSurfTemp!, AxisySurfTemp!, $"Surf {name}", visible, tempTooltip, c);
                             cSurf++;
                         }
                     }                                    
                     
                     // get checkstate
-                    bool? cs = LANVANIXViewer.Helpers.Utility.GetChildrenCheckState(roomNode);
-                    roomNode.IsChecked = cs;
+                    bool? checkState = LANVANIXViewer.Helpers.Utility.GetChildrenCheckState(roomNode);
+                    roomNode.IsChecked = checkState;
                     Nodes.Add(roomNode);
 
                 }

@@ -151,8 +151,6 @@ public partial class RoomTempAndHumidityPageViewModel : BasePageViewModel
         {
             try
             {
-                var stopWatch = System.Diagnostics.Stopwatch.StartNew();
-
                 TimeSeriesData tsData = TimeSeriesDataFactory.Load(filePath);
 
                 // Both missing data and an empty room list are raised as ArgumentNullException so
@@ -218,7 +216,6 @@ public partial class RoomTempAndHumidityPageViewModel : BasePageViewModel
                 AddChart(currentCase);
                 CurrentFilePath = filePath;
 
-                stopWatch.Stop();
             }
             catch (ArgumentNullException ex)
             {
@@ -280,9 +277,9 @@ public partial class RoomTempAndHumidityPageViewModel : BasePageViewModel
             foreach (Room room in currentCase.Rooms)
             {
                 // Create a root node for the Room
-                RoomTreeNode roomNode = RoomTreeNode.Create2(
+                RoomTreeNode roomNode = RoomTreeNode.CreateWithCheckState(
                     name: $"Room {room.No}",
-                    checkflag: null,
+                    checkState: null,
                     document: null
                 );
 

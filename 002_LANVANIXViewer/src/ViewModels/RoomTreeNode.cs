@@ -42,11 +42,11 @@ public class RoomTreeNode
     {
         get
         {
-            return _lineSeries;
+            return _series;
         }
         set
         {
-            _lineSeries = value;
+            _series = value;
         }
     }
 
@@ -64,7 +64,7 @@ public class RoomTreeNode
 
     private bool? isChecked = false;
 
-    private Series? _lineSeries;
+    private Series? _series;
     private readonly ObservableCollection<RoomTreeNode> children;
 
     protected RoomTreeNode()
@@ -82,13 +82,13 @@ public class RoomTreeNode
         return node;
     }
 
-    public static RoomTreeNode Create2(string name, bool? checkflag, string? document = null)
+    public static RoomTreeNode CreateWithCheckState(string name, bool? checkState, string? document = null)
     {
         var node = ViewModelSource.Create(() => new RoomTreeNode());
         node.Name = name;
         // Setting the state before any children exist cannot cascade; a null flag keeps a later
         // child check from matching.
-        node.IsChecked = checkflag;
+        node.IsChecked = checkState;
         node.Document = document;
         return node;
     }

@@ -18,7 +18,7 @@ public partial class SettingsPageViewModel : ObservableObject
     [RelayCommand]
     void SaveSettings()
     {
-        this._settings!.Save();
+        Settings!.Save();
     }
 
     /// <summary>
@@ -27,7 +27,7 @@ public partial class SettingsPageViewModel : ObservableObject
     [RelayCommand]
     public void ResetSettings()
     {
-        this._settings!.Reset();
+        Settings!.Reset();
     }
 
     [ObservableProperty]

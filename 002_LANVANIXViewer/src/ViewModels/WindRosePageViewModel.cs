@@ -22,7 +22,7 @@ namespace LANVANIXViewer.ViewModels
         private bool _annualChartLoaded;
 
         [ObservableProperty]
-        private bool _monthyChartLoaded;
+        private bool _monthlyChartLoaded;
 
         [ObservableProperty]
         private Visibility _chartVisibility;
@@ -296,24 +296,24 @@ namespace LANVANIXViewer.ViewModels
                     string dateTime = DateTime.Now.ToString("yyyyMMddHHmmssfff");
                     string strippedFileName = Path.GetFileNameWithoutExtension(filePath);
 
-                    string annualChartOrg = Path.Combine(workPath, strippedFileName + "_wind_rose_annual_chart.html");
-                    string monthylChartOrg = Path.Combine(workPath, strippedFileName + "_wind_rose_monthly_charts.html");
-                    string annual_chart_dest = Path.Combine(workPath, strippedFileName + "_" + dateTime + "_wind_rose_annual_chart.html");
-                    string monthyl_chart_dest = Path.Combine(workPath, strippedFileName + "_" + dateTime + "_wind_rose_monthly_charts.html");
+                    string annualChartSource = Path.Combine(workPath, strippedFileName + "_wind_rose_annual_chart.html");
+                    string monthlyChartSource = Path.Combine(workPath, strippedFileName + "_wind_rose_monthly_charts.html");
+                    string annualChartDest = Path.Combine(workPath, strippedFileName + "_" + dateTime + "_wind_rose_annual_chart.html");
+                    string monthlyChartDest = Path.Combine(workPath, strippedFileName + "_" + dateTime + "_wind_rose_monthly_charts.html");
 
                     // File.Move throws if the tool produced no output file, and the error reaches
                     // the message box.
-                    File.Move(annualChartOrg, annual_chart_dest);
-                    File.Move(monthylChartOrg, monthyl_chart_dest);
+                    File.Move(annualChartSource, annualChartDest);
+                    File.Move(monthlyChartSource, monthlyChartDest);
                     // UIスレッドでUri設定
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         AnnualChartLoaded = false;
-                        MonthyChartLoaded = false;
+                        MonthlyChartLoaded = false;
                         // The destination is already a full path, so Path.Combine returns it
                         // unchanged.
-                        AnnualWindRoseUri = new Uri(Path.Combine(workPath, annual_chart_dest));
-                        MonthlyWindRoseUri = new Uri(Path.Combine(workPath, monthyl_chart_dest));
+                        AnnualWindRoseUri = new Uri(Path.Combine(workPath, annualChartDest));
+                        MonthlyWindRoseUri = new Uri(Path.Combine(workPath, monthlyChartDest));
                         CurrentFilePath = filePath;
                     });
                 });

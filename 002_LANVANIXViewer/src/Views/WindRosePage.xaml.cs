@@ -128,14 +128,13 @@ public partial class WindRosePage : Page
             var root = doc.RootElement;
             string fileName = root.GetProperty("fileName").GetString();
             string fileData = root.GetProperty("fileData").GetString();
-            string Base64 = fileData;
 
-            if (!string.IsNullOrEmpty(Base64) && !string.IsNullOrEmpty(fileName) && !string.IsNullOrEmpty(fileData))
+            if (!string.IsNullOrEmpty(fileName) && !string.IsNullOrEmpty(fileData))
             {
                 // This strips the Data URL header up to the first comma, e.g.
                 // "data:text/plain;base64,QUJD" becomes "QUJD". With no comma, IndexOf gives -1,
                 // so the whole string is decoded.
-                byte[] fileBytes = Convert.FromBase64String(Base64.Substring(fileData.IndexOf(",") + 1)); // "data:text/plain;base64," 部分を削除
+                byte[] fileBytes = Convert.FromBase64String(fileData.Substring(fileData.IndexOf(",") + 1)); // "data:text/plain;base64," 部分を削除
 
                 // Only the last path segment is kept, so the write lands in the save folder.
                 string name = Path.GetFileName(fileName);
@@ -229,8 +228,8 @@ public partial class WindRosePage : Page
         await webView.CoreWebView2.ExecuteScriptAsync(preventScroll);
         await webView.CoreWebView2.ExecuteScriptAsync(script);
         if (webView == webView2_annual) ViewModel.AnnualChartLoaded = true;
-        if (webView == webView2_monthly) ViewModel.MonthyChartLoaded = true;
-        if (ViewModel.AnnualChartLoaded && ViewModel.MonthyChartLoaded)
+        if (webView == webView2_monthly) ViewModel.MonthlyChartLoaded = true;
+        if (ViewModel.AnnualChartLoaded && ViewModel.MonthlyChartLoaded)
         {
             ViewModel.WaitIndicatorVisibility = Visibility.Collapsed;
             ViewModel.ChartVisibility = Visibility.Visible;
