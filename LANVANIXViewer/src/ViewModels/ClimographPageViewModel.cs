@@ -92,10 +92,10 @@ namespace LANVANIXViewer.ViewModels
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         string? filename = Path.GetFileNameWithoutExtension(filePath);
-                        Palette pal = new OfficePalette();
+                        Palette palette = new OfficePalette();
                         // Colours cycle through the palette by series index. For example, with a
                         // palette of 8 colours the ninth file reuses the first colour.
-                        var brush = BrushHelper.ToSolidColorBrush(pal[SeriesList.Count % pal.Count]);
+                        var brush = BrushHelper.ToSolidColorBrush(palette[SeriesList.Count % palette.Count]);
                         SeriesList.Add(new SeriesViewModel
                         {
                             Name = filename ?? "",

@@ -250,9 +250,9 @@ namespace LANVANIXViewer.ViewModels
                         throw new InvalidOperationException("The base directory for the weather data file could not be obtained.");
                     }
                     // 直線半径 
-                    var radialaxisRange = Settings.Weather?.WindRose?.RadialAxisRange;
+                    var radialAxisRange = Settings.Weather?.WindRose?.RadialAxisRange;
                     // 直線半径の自動設定
-                    var autoRadialaxisRange = Settings.Weather?.WindRose?.AutoRadialAxisRange;
+                    var autoRadialAxisRange = Settings.Weather?.WindRose?.AutoRadialAxisRange;
                     // 完全月集計
                     var fullMonthCoverage = (bool)Settings.Weather?.WindRose?.FullMonthCoverage;
                     // 秋分の日-春分の日の日数
@@ -262,8 +262,8 @@ namespace LANVANIXViewer.ViewModels
 
 #pragma warning disable CA1305
                     // windrose.exe
-                    var windrose = $"\"{filePath}\" --radialaxis-max {radialaxisRange ?? 25} ";
-                    if (!(autoRadialaxisRange ?? false))
+                    var windrose = $"\"{filePath}\" --radialaxis-max {radialAxisRange ?? 25} ";
+                    if (!(autoRadialAxisRange ?? false))
                     {
                         windrose += "--no-radialaxis_autorange ";
                     }
