@@ -226,7 +226,7 @@ public partial class PeriodicHeatLoadPageViewModel : BasePageViewModel
             }
         });
 
-        // 3. Notify commands to re-evaluate their CanExecute state.
+        // Notify commands to re-evaluate their CanExecute state.
         // This is now thread-safe as they are called on the UI thread.
         SelectAllCommand.NotifyCanExecuteChanged();
         UnselectAllCommand.NotifyCanExecuteChanged();

@@ -65,7 +65,7 @@ namespace LANVANIXViewer.ViewModels
             // Theme is passed to the external tool when the charts are generated, so a theme
             // change regenerates them from the current file.
             Settings.PropertyChanged += OnSettingsChanged;
-            // ★ システムテーマ変更を監視
+            // システムテーマ変更を監視
             Microsoft.Win32.SystemEvents.UserPreferenceChanged += OnSystemThemeChanged;
 
             string initDocument = @"<!DOCTYPE html>

@@ -61,7 +61,7 @@ namespace LANVANIXViewer.Views
 
             // Enable keyboard focus
             Focusable = true;
-            Focus(); // ✅ Ensures the page can receive shortcuts
+            Focus(); // Ensures the page can receive shortcuts
             
         }
 

@@ -43,7 +43,7 @@ namespace LANVANIXViewer.Views
 
             // Enable keyboard focus
             Focusable = true;
-            Focus(); // ✅ Ensures the page can receive shortcuts
+            Focus(); // Ensures the page can receive shortcuts
         }
 
         private void treeView_NodeCheckStateChanged(object sender, TreeViewNodeEventArgs e)
